@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace NorvoVik.Models
+{
+    public class MenuListView : ListView
+    {
+        public MenuListView()
+        {
+        }
+    }
+}

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using TELDEVIA_Helpers;
+using NorvoVik.Helpers;
+using Acr.UserDialogs;
+using NorvoVik.Models;
+using ModernHttpClient;
+using Flurl;
+using Flurl.Http;
+using NorvoVik.Formats;
+using NorvoVik.ViewCells;
+using SQLite;
+
+namespace NorvoVik {
+	public class AdvBobcat : TMContentPage
+	{
+		AdvPageData _pageData;
+		TMAdvList LV;
+
+		public AdvBobcat(AdvPageData pageData) : base(true){
+
+			_pageData = pageData;
+
+			LoadToolBar ();
+
+		}
+
+		protected override void OnAppearing ()
+		{
+			base.OnAppearing ();
+
+			Advancement.CheckPage ("AdvBobcat");
+			LoadPage (_pageData);
+		}
+
+		async void LoadToolBar() {
+
+			ToolbarItems.Add (new ToolbarItem { 
+				Icon = "home.png",
+				Name = "Home",
+				Command = new Command(goHome)
+			});
+				
+		} //LoadToolBar
+
+		async void goHome() {
+			await Navigation.PopToRootAsync ();
+		}
+			
+
+		async void LoadPage(AdvPageData pageData) {
+
+			try {
+				using (UserDialogs.Instance.Loading("Loading")) {
+
+					TMHeader title = new TMHeader (largeFont: true);
+					title.Text = "Bobcat";
+					Title = "Bobcat";
+
+					TMHeaderGrid Header = new TMHeaderGrid ();
+
+					Image prevpage = new Image ();
+					prevpage.Source = "Previous.png";
+
+					Image nextpage = new Image ();
+					nextpage.Source = "Next.png";
+					nextpage.HorizontalOptions = LayoutOptions.End;
+
+					var prevpageClick = new TapGestureRecognizer ();
+					prevpageClick.Tapped += async (s, e) => {
+						if(Advancement.CheckPage("AdvTiger")) {
+							await Navigation.PopAsync();
+						} else {
+							Advancement._PreviousPage.Add("AdvBobcat");
+							await Navigation.PushAsync(new AdvLion(_pageData));
+						}
+					};
+					prevpage.GestureRecognizers.Add(prevpageClick);
+
+					var nextpageClick = new TapGestureRecognizer ();
+					nextpageClick.Tapped += async (s, e) => {
+						if (Advancement.CheckPage("AdvTiger")) {
+							await Navigation.PopAsync();
+						} else {
+							Advancement._PreviousPage.Add("AdvBobcat");
+							await Navigation.PushAsync(new AdvTiger(_pageData));
+						}
+					};
+					nextpage.GestureRecognizers.Add(nextpageClick);
+
+					Header.Children.Add (prevpage, 0, 0);
+					Header.Children.Add (title, 1, 0);
+					Header.Children.Add (nextpage, 2, 0);
+
+					TMStackLayout layout = new TMStackLayout (showActivity:true);
+					await Task.Run (() => {
+
+						string[] pageLabels = pageData.pageAdvanceLabels.Bobcat.Split (new char[] { '\t' });
+						string[] requirementData = pageData.pageAdv.Bobcat.Split(new char[] {'\t'});
+
+						var itemSource = new List<NameDateData> ();
+
+						for (int i = 0; i < pageLabels.Length; i++) {
+							var item = new NameDateData ();
+							item.name = pageLabels [i];
+							item.date = TELDEVIAFunctions.RDate (requirementData [i]);
+							item.id = i;
+
+							Changes check = TELDEVIAFunctions.CheckChanges (new Changes { TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = "Bobcat", ItemNumber = item.id.ToString ()});
+							if (check != null) {
+								item.color = Changes.ColorNotUploaded;
+								if (check.Uploaded) {
+									item.color = Changes.ColorUploaded;
+								}
+								item.date = check.Value;
+							}
+
+							itemSource.Add (item);
+						}
+
+						LV = new TMAdvList();
+						LV.ItemTapped += LV_ItemTapped;
+						LV.ItemsSource = itemSource;
+
+						layout.Children.Add (LV);
+
+					});
+
+					TMLabel label = new TMLabel (true);
+					label.FontAttributes = FontAttributes.Bold;
+					label.Text = pageData.pageScout.Name;
+
+					StackLayout final = new TMStackLayout ();
+					final.Children.Add (label);
+					final.Children.Add (Header);
+					final.Children.Add (layout);
+
+					Content = final;
+
+				}
+
+			} catch (Exception e) {
+				var message = e.InnerException;
+			}
+		} 
+			
+
+		async void LV_ItemTapped (object sender, ItemTappedEventArgs e) {
+			var item = e.Item as NameDateData;
+
+			if (item != null) {
+				if (item.color == Changes.ColorNotUploaded || item.color == Changes.ColorUploaded || item.date == "__/__/__") {
+					var change = new Changes ();
+					change.Description = item.name;
+					change.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
+					change.Item = "Bobcat";
+					change.ItemNumber = item.id.ToString ();
+					change.Value = item.date;
+					change.ScoutName = _pageData.pageScout.Name;
+
+					var result = TELDEVIAFunctions.CheckRecordNumber (change.TELDEVIARecno);
+					if (result != "") {
+						await DisplayAlert ("Important", result, "OK");
+					} else {
+						ShowPicker (change);
+					}
+
+					LV.SelectedItem = null;
+				}
+			}
+		}
+
+		public void ShowPicker(Changes change) {
+			Navigation.PushAsync (new datepicker (change));
+		}
+	} 
+
+}

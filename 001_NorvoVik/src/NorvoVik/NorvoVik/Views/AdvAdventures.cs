@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Xamarin.Forms;
+using Newtonsoft.Json;
+using System.Threading.Tasks;
+using NorvoVik.ViewCells;
+using NorvoVik.Models;
+
+namespace NorvoVik
+{
+    public class AdvAdventures : Formats.TMContentPage
+    {
+        Models.AdvPageData _pageData;
+
+        Formats.TMAdvList LV;
+
+        string _adventure;
+
+        public AdvAdventures(Models.AdvPageData pageData, string adventure)
+            : base(true)
+        {
+            _adventure = adventure;
+            _pageData = pageData;
+            
+            LoadToolBar();
+        }
+
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            LoadPage(_pageData);
+
+        }
+
+        async void LoadToolBar()
+        {
+            ToolbarItem ti = new ToolbarItem
+            {
+                Icon = "home.png",
+                Name = "Home",
+                Command = new Xamarin.Forms.Command(goHome)
+            };
+
+            this.ToolbarItems.Add(ti);
+        }
+
+        async void goHome()
+        {
+            await this.Navigation.PopToRootAsync();
+        }
+
+        async void LoadPage(Models.AdvPageData pageData)
+        {
+            StackLayout layout;
+
+            try
+            {
+                using (var Dialog = Acr.UserDialogs.UserDialogs.Instance.Loading("Loading"))
+                {
+
+                    var Header = new Formats.TMHeader(true) { Text = _adventure.Replace("Core", " Core Adventures").Replace("Elective", " Elective Adventures") };
+
+                    Title = _adventure;
+
+                    layout = new Formats.TMStackLayout(true, true);
+
+                    await Task.Run(() =>
+                    {
+
+                        var advancements = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, _adventure);
+
+                        List<string> DatesArray = new List<string>();
+
+                        if (_adventure == "LionCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.LionCore.Split('\t').ToList();
+                        }
+                        if (_adventure == "LionElective")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.LionElective.Split('\t').ToList();
+                        }
+                        if (_adventure == "TigerCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.TigerCore.Split('\t').ToList();
+                        }
+                        if (_adventure == "TigerElective")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.TigerElective.Split('\t').ToList();
+                        }
+                        if (_adventure == "WolfCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.WolfCore.Split('\t').ToList();
+                        }
+                        if (_adventure == "WolfElective")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.WolfElective.Split('\t').ToList();
+                        }
+                        if (_adventure == "BearCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.BearCore.Split('\t').ToList();
+                        }
+                        if (_adventure == "BearElective")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.BearElective.Split('\t').ToList();
+                        }
+                        if (_adventure == "WebelosCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.WebelosCore.Split('\t').ToList();
+                        }
+                        if (_adventure == "WebelosElective")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.WebelosElective.Split('\t').ToList();
+                        }
+                        if (_adventure == "ArrowCore")
+                        {
+                            DatesArray = _pageData.pageAdvanceLabels.ArrowCore.Split('\t').ToList();
+                        }
+                        var Items = new List<NameDateData>();
+
+                        for (int i = 0; i < DatesArray.Count; i++)
+                        {
+                            if (!string.IsNullOrEmpty(DatesArray[i]))
+                            {
+                                var item = new NameDateData();
+                                item.name = DatesArray[i];
+                                item.date = advancements[i];
+                                item.id = i;
+
+                                Items.Add(item);
+
+                                var change = TELDEVIAFunctions.CheckChanges(new Changes { TELDEVIARecno = pageData.pageAdv.TELDEVIARecno, Item = _adventure + i.ToString(), ItemNumber = "all" }, null);
+                                if (change != null)
+                                {
+                                    item.color = Changes.ColorNotUploaded;
+                                    if (change.Uploaded)
+                                    {
+                                        item.color = Changes.ColorUploaded;
+                                    }
+                                }
+                            }
+                        }
+
+
+
+                        LV = new Formats.TMAdvList();
+                        LV.ItemTapped += LV_ItemTapped;
+                        LV.ItemsSource = Items;
+
+                        layout.Children.Add(LV);
+                    });
+
+
+
+                    var LabelName = new Formats.TMLabel(true) { FontAttributes = FontAttributes.Bold, Text = pageData.pageScout.Name };
+
+
+                    Content = new Formats.TMStackLayout(true, true)
+                    {
+                        Children ={LabelName, Header, layout}
+
+                    };
+
+                }
+            }
+            catch (Exception e)
+            {
+                var error = e.InnerException;
+            }
+
+
+ 
+        }
+
+
+       async void LV_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            var item = e.Item as NameDateData;
+
+            if (item == null)
+                return;
+
+
+               await Navigation.PushAsync(new AdvAdventuresSub(_pageData, item.name, _adventure + item.id.ToString()));
+
+
+            
+
+            LV.SelectedItem = null;
+
+        }
+
+        #region DatePicker
+
+        public void ShowPicker(Changes change)
+        {
+            Navigation.PushAsync(new datepicker(change));
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace NorvoVik
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+
+}

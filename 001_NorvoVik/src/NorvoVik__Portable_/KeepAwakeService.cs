@@ -1,0 +1,7 @@
+namespace NorvoVik
+{
+	public interface KeepAwakeService
+	{
+		void KeepAwake(bool Awake);
+	}
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Linq;
+using Xamarin.Forms;
+using NorvoVik.Formats;
+using Multilingual;
+using NorvoVik.Models;
+
+namespace NorvoVik
+{
+	public class AdultManagement : TMContentPage
+	{
+		private TMTextCellListView LV;
+		private async void LoadToolBar()
+		{
+			ToolbarItem ti1 = new ToolbarItem
+			{
+				Icon = "home.png",
+				Name = "Home",
+				Command = new Command(goHome)
+			};
+			this.ToolbarItems.Add(ti1);
+		}
+		private async void goHome()
+		{
+			await Navigation.PopToRootAsync();
+		}
+		public AdultManagement() : base(true)
+		{
+			LoadToolBar();
+			TMHeader hdr1 = new TMHeader(true) { Text = "Select Adult..." };
+
+			Title = "Adult Management";
+			LV = new TMTextCellListView();
+			var Adults = App.Database.GetAdults().ToList().OrderBy(o => o.Name).ToList();
+			LV.ItemsSource = Adults;
+			LV.ItemTapped += (object sender, ItemTappedEventArgs args) =>
+			{
+				var adult = args.Item as Adult;
+				if (adult == null)
+				{
+					return;
+				}
+				Navigation.PushAsync(new AdultDetails(adult));
+				LV.SelectedItem = null;
+			};
+			NorvoVik.Formats.TMStackLayout sl1 = new TMStackLayout(true, true);
+			sl1.Children.Add(hdr1);
+			sl1.Children.Add(LV);
+			Content = sl1;
+		}
+	}
+}
