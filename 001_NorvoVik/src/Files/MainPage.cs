@@ -141,7 +141,7 @@ namespace NorvoVik
 
         private void ShowSettingsPage()
         {
-            Navigation.PushAsync(new SettingsPageNew());
+            Navigation.PushAsync(new SettingsSelect());
         }
 
 
@@ -185,7 +185,7 @@ namespace NorvoVik
 
         private async Task<bool> CheckVersion()
         {
-            Models.Permissions permissions = await TSIFunctions.GetPermissions();
+            Models.Permissions permissions = await TELDEVIAFunctions.GetPermissions();
             
             // Send alert if database is not up to date or version is too low
             if (permissions.DatabaseVersion == -1)
@@ -196,7 +196,7 @@ namespace NorvoVik
                 }
                 return false;
             }
-            else if (TSIFunctions.CheckDatabaseversion(permissions) == false)
+            else if (TELDEVIAFunctions.CheckDatabaseversion(permissions) == false)
             {
                 await DisplayAlert("App Update", "Please make sure you have the lastest update for PM Mobile and sync your data to get the latest database changes.", "OK");
                 return false;

@@ -91,7 +91,7 @@ namespace NorvoVik
             // Open the requested page
             if (page == "BulkText")
             {
-                Models.Permissions permissions = await TSIFunctions.GetPermissions();
+                Models.Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if (permissions.CanEmail == false)
                 {
                     await DisplayAlert("Password Protected", "Your TroopMaster Web 'UserID' does not have access to send group emails/txt.", "OK");
@@ -104,7 +104,7 @@ namespace NorvoVik
 
             if (page == "Emailing")
             {
-                Models.Permissions permissions = await TSIFunctions.GetPermissions();
+                Models.Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if (permissions.CanEmail == false)
                 {
                     await DisplayAlert("Password Protected", "Your TroopMaster Web 'UserID' does not have access to send group emails/txt.", "OK");

@@ -81,7 +81,7 @@ namespace NorvoVik
             TapGestureRecognizer scoutpersonal_tapped = new TapGestureRecognizer();
             scoutpersonal_tapped.Tapped += async (s, e) =>
             {
-                Permissions permissions = await TSIFunctions.GetPermissions();
+                Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if ((permissions.ScoutPersonal.ToUpper() == "NONE") && (permissions.ScoutContactInfo == false))
                 {
                     await DisplayAlert("Password Protected", "Your PackMaster Web 'UserID' does not have access to Scout Personal data.", "OK");
@@ -98,7 +98,7 @@ namespace NorvoVik
             scoutpersonal_tapped = new TapGestureRecognizer();
             scoutpersonal_tapped.Tapped += async (s, e) =>
             {
-                Permissions permissions = await TSIFunctions.GetPermissions();
+                Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if ((permissions.ScoutMedical == false) || (permissions.ScoutPersonal.ToUpper() == "NONE"))
                 {
                     await DisplayAlert("Password Protected", "Your PackMaster Web 'UserID' does not have access to Scout Medical data.", "OK");
@@ -114,7 +114,7 @@ namespace NorvoVik
             scoutpersonal_tapped = new TapGestureRecognizer();
             scoutpersonal_tapped.Tapped += async (s, e) =>
             {
-                Permissions permissions = await TSIFunctions.GetPermissions();
+                Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if (permissions.Advancement.ToUpper() == "NONE")
                 {
                     await DisplayAlert("Password Protected", "Your PackMaster Web 'UserID' does not have access to Scout Advancement data.", "OK");

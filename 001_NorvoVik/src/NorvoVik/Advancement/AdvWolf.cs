@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using TELDEVIA_Helpers;
-using NorvoVik.Helpers;
 using Acr.UserDialogs;
 using NorvoVik.Models;
-using ModernHttpClient;
 using Flurl;
 using Flurl.Http;
 using NorvoVik.Formats;
@@ -55,7 +52,7 @@ namespace NorvoVik {
 			try {
 				using (UserDialogs.Instance.Loading("Loading")) {
 
-					TMHeader title = new TMHeader (largeFont: true);
+					TMHeader title = new TMHeader (true);
 					title.Text = "Wolf";
 					Title = "Wolf";
 
@@ -94,7 +91,7 @@ namespace NorvoVik {
 					Header.Children.Add (title, 1, 0);
 					Header.Children.Add (nextpage, 2, 0);
 
-					TMStackLayout layout = new TMStackLayout (showActivity: true);
+					TMStackLayout layout = new TMStackLayout (true, true);
 					await Task.Run (() => {
 
 						string[] pageLabels = pageData.pageAdvanceLabels.Wolf.Split (new char[] { '\t' });
@@ -142,7 +139,7 @@ namespace NorvoVik {
 					label.FontAttributes = FontAttributes.Bold;
 					label.Text = pageData.pageScout.Name;
 
-					StackLayout final = new TMStackLayout ();
+					StackLayout final = new TMStackLayout (true, true);
 					final.Children.Add (label);
 					final.Children.Add (Header);
 					final.Children.Add (layout);

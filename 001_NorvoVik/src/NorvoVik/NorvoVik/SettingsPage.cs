@@ -392,7 +392,7 @@ namespace NorvoVik
         PromptResult results = await UserDialogs.Instance.PromptAsync(pc);
 
         string tempPin = results.Text;
-        if (!TSIFunctions.IsNumeric(tempPin) && tempPin != "")
+        if (!TELDEVIAFunctions.IsNumeric(tempPin) && tempPin != "")
         {
           await DisplayAlert("Invalid Pin", "Your Pin must be numeric.", "OK");
           return;
@@ -419,7 +419,7 @@ namespace NorvoVik
         PromptResult results = await UserDialogs.Instance.PromptAsync(pc);
 
         string tempPin = results.Text;
-        if (!TSIFunctions.IsNumeric(tempPin) && tempPin != "")
+        if (!TELDEVIAFunctions.IsNumeric(tempPin) && tempPin != "")
         {
           await DisplayAlert("Invalid Pin", "Your Pin must be numeric.", "OK");
           return;

@@ -149,7 +149,7 @@ namespace NorvoVik
             {
                 TMH.Text = "New Activity";
                 _activity = new Activity();
-                _activity.TELDEVIARecno = "-1";
+                _activity.TSIRecno = "-1";
 
                 _activity.ScoutRecnos = "";
                 _activity.ScoutMarkers = "";

@@ -94,12 +94,12 @@ namespace NorvoVik
                                 date = dates[i],
                                 id = i
                             };
-                            item.SortString = item.name + TSIFunctions.ConvertToSortDate(item.date);
+                            item.SortString = item.name + TELDEVIAFunctions.ConvertToSortDate(item.date);
                             items.Add(item);
                         }
 
 
-                        List<Changes> changes = TSIFunctions.GetItemsFromChanges(_pageData.pageScout.TSIRecno, "SpecialAward");
+                        List<Changes> changes = TELDEVIAFunctions.GetItemsFromChanges(_pageData.pageScout.TELDEVIARecno, "SpecialAward");
                         for (int i = 0; i < changes.Count; i++)
                         {
 
@@ -109,7 +109,7 @@ namespace NorvoVik
                                 date = changes[i].Value,
                                 id = names.Count + i
                             };
-                            item.SortString = item.name + TSIFunctions.ConvertToSortDate(item.date);
+                            item.SortString = item.name + TELDEVIAFunctions.ConvertToSortDate(item.date);
                             item.color = Changes.ColorNotUploaded;
                             if (changes[i].Uploaded) { item.color = Changes.ColorUploaded; }
 
@@ -166,14 +166,14 @@ namespace NorvoVik
                 Changes change = new Changes()
                 {
                     Description = selected.name,
-                    TSIRecno = _pageData.pageAdv.TSIRecno,
+                    TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno,
                     Item = "SpecialAward",
                     ItemNumber = selected.id.ToString(),
                     Value = selected.date,
                     ScoutName = _pageData.pageScout.Name
                 };
 
-                string chkr = TSIFunctions.CheckRecordNumber(change.TSIRecno);
+                string chkr = TELDEVIAFunctions.CheckRecordNumber(change.TELDEVIARecno);
                 if (chkr != "")
                 {
                     await DisplayAlert("Important", chkr, "OK");

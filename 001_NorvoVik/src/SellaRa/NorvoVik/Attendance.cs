@@ -75,7 +75,7 @@ namespace NorvoVik
 
             string names = App.Database.GetMiscLabels().DenNames;
             List<string> LevelList = names.Split('\t').ToList();
-            permission = await TSIFunctions.GetPermissions();
+            permission = await TELDEVIAFunctions.GetPermissions();
 
             string[] CurList;
             string CurDen = "";
@@ -174,7 +174,7 @@ namespace NorvoVik
 
             Entrymarker.Text = Entrymarker.Text.ToUpper();
 
-            if (TSIFunctions.IsNumeric(Entrymarker.Text))
+            if (TELDEVIAFunctions.IsNumeric(Entrymarker.Text))
 
             {
                 double number = Convert.ToDouble(Entrymarker.Text);
@@ -184,7 +184,7 @@ namespace NorvoVik
                     {
                         if (Entrymarker.Text.IndexOf(".") == Entrymarker.Text.Length - 1)
                         {
-                            Entrymarker.Text = TSIFunctions.Left(Entrymarker.Text, 4);
+                            Entrymarker.Text = TELDEVIAFunctions.Left(Entrymarker.Text, 4);
                         }
                         else
                         {
@@ -238,7 +238,7 @@ namespace NorvoVik
                                 AttendData d = new AttendData
                                 {
                                     name = members[i].Name,
-                                    TSIRecno = members[i].TSIRecno,
+                                    TSIRecno = members[i].TELDEVIARecno,
                                     id = i
                                 };
                                 d.SortString = d.name;

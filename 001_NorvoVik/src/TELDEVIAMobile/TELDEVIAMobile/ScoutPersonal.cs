@@ -34,7 +34,7 @@ namespace NorvoVik
 
             Title = "Scout Personal";
 
-            TMStackLayout outerStack = new TMStackLayout();
+            TMStackLayout outerStack = new TMStackLayout(false, true);
 
 
             // Name
@@ -244,7 +244,7 @@ namespace NorvoVik
 
             TMScrollView contentView = new TMScrollView();
 
-            TMStackLayout stack = new TMStackLayout();
+            TMStackLayout stack = new TMStackLayout(false, true);
             stack.Children.Add(Hdr);
             stack.Children.Add(outerStack);
             TMStackLayout content = stack;

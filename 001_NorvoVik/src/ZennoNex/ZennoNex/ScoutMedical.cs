@@ -33,7 +33,7 @@ namespace NorvoVik
 
             Title = "Scout Medical";
 
-            TMStackLayout outerStack = new TMStackLayout();
+            TMStackLayout outerStack = new TMStackLayout(false, true);
 
             // Name
 
@@ -179,7 +179,7 @@ namespace NorvoVik
 
             TMScrollView contentView = new TMScrollView();
 
-            TMStackLayout stack = new TMStackLayout();
+            TMStackLayout stack = new TMStackLayout(false, true);
             stack.Children.Add(Hdr);
             stack.Children.Add(outerStack);
             TMStackLayout content = stack;

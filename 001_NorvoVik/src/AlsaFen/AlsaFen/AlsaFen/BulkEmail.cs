@@ -360,7 +360,7 @@ namespace NorvoVik
             }
             try
             {
-                TSIFunctions.Email("", "", true, toString.Split(';'), ccString.Split(';'), bccString.Split(';'), null);
+                TELDEVIAFunctions.Email("", "", true, toString.Split(';'), ccString.Split(';'), bccString.Split(';'), null);
             }
             catch (Exception ex)
             {
@@ -435,7 +435,7 @@ namespace NorvoVik
                         {
                             MultiSelectData d = new MultiSelectData();
                             d.Id = id1++;
-                            d.Recno = m.TSIRecno;
+                            d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;
                             d.Color = Color.Black;
@@ -455,7 +455,7 @@ namespace NorvoVik
                         {
                             MultiSelectData d = new MultiSelectData();
                             d.Id = id1++;
-                            d.Recno = m.TSIRecno;
+                            d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;
                             d.Color = Color.Black;
@@ -474,7 +474,7 @@ namespace NorvoVik
                         {
                             MultiSelectData Listitem = new MultiSelectData();
                             Listitem.Id = id1++;
-                            Listitem.Recno = m.TSIRecno;
+                            Listitem.Recno = m.TELDEVIARecno;
                             Listitem.Other = m.Email1;
                             Listitem.Name = m.Name;
                             Listitem.Color = Color.Black;
@@ -493,13 +493,13 @@ namespace NorvoVik
                     int id1 = 0;
                     foreach (Members s in scouts.Where(s => s.Filter == patrol).ToList())
                     {
-                        foreach (Members p in mems.Where(p => s.ParentRecno.Contains(p.TSIRecno)).ToList())
+                        foreach (Members p in mems.Where(p => s.ParentRecno.Contains(p.TELDEVIARecno)).ToList())
                         {
                             if (!string.IsNullOrEmpty(p.Email1))
                             {
                                 MultiSelectData Listitem = new MultiSelectData();
                                 Listitem.Id = id1++;
-                                Listitem.Recno = p.TSIRecno;
+                                Listitem.Recno = p.TELDEVIARecno;
                                 Listitem.Other = p.Email1;
                                 Listitem.Name = p.Name;
                                 Listitem.Color = Color.Black;
@@ -523,7 +523,7 @@ namespace NorvoVik
                         {
                             MultiSelectData d = new MultiSelectData();
                             d.Id = id1++;
-                            d.Recno = m.TSIRecno;
+                            d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;
                             d.Color = Color.Black;

@@ -283,7 +283,7 @@ namespace NorvoVik
             connection.CreateTable<Models.Settings>();
             Models.Settings saveSettings = new Models.Settings();
             saveSettings.Server = SelectedServer;
-            saveSettings.CustomerNumber = EntryCustomer.Text;
+            saveSettings.CustomerNumber = customernumber;
             saveSettings.UserID = EntryUserID.Text;
             saveSettings.Password = EntryPassword.Text;
             if (listSettings.Count == 0)

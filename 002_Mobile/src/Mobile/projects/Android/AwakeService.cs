@@ -1,6 +1,7 @@
 using Android.Content;
 using Xamarin.Forms;
 using NorvoVik.Droid;
+[assembly: Dependency(typeof(NorvoVik.Droid.AwakeService))]
 namespace NorvoVik.Droid
 {
     class AwakeService : KeepAwakeService

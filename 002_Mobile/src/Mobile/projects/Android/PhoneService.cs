@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Android.Content;
 using NorvoVik.Droid;
+[assembly: Xamarin.Forms.Dependency(typeof(NorvoVik.Droid.PhoneService))]
 
 namespace NorvoVik.Droid
 {

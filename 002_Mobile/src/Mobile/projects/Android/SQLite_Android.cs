@@ -2,6 +2,7 @@ using System;
 using SQLite;
 using System.IO;
 using NorvoVik;
+[assembly: Xamarin.Forms.Dependency(typeof(SQLite_Android))]
 
 public class SQLite_Android : ISQLite
 {

@@ -1,4 +1,3 @@
-using Multilingual;
 using NorvoVik.Models;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using NorvoVik.Formats;
-using Multilingual;
 using NorvoVik.Models;
 
 namespace NorvoVik

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using NorvoVik.Formats;
-using Multilingual;
 using NorvoVik.Models;
 
 namespace NorvoVik
