@@ -94,10 +94,15 @@ namespace AndroidDevice
         {
             var shown = Collect(CurrentPage);
             string rest = string.Join(" ", words.Skip(1));
+            if (Screen.Dialogs.Count > 0 && new[] { "tap", "type", "pick", "date", "time" }.Contains(words[0]))
+            {
+                Screen.Events.Add("a dialog is open: answer it first");
+                return;
+            }
             switch (words[0])
             {
                 case "tap":
-                    Tap(shown.FirstOrDefault(s => s.Text == rest || s.Line == "row: " + rest) ?? Missing(rest));
+                    Tap(shown.FirstOrDefault(s => s.Text == rest || s.Text?.Split(" | ").Contains(rest) == true) ?? Missing(rest));
                     break;
                 case "type":
                     Numbered<Entry>(shown, words)?.Invoke(entry => entry.Text = words.Length > 2 ? words[2] : "");
@@ -228,7 +233,7 @@ namespace AndroidDevice
                         foreach (var item in list.ItemsSource ?? new object[0])
                         {
                             var texts = Row(list, item);
-                            shown.Add(new Shown("row: " + string.Join(" | ", texts), texts.FirstOrDefault(), list, item));
+                            shown.Add(new Shown("row: " + string.Join(" | ", texts), string.Join(" | ", texts), list, item));
                         }
                         break;
                     default:
