@@ -25,8 +25,7 @@ namespace Acr.UserDialogs
 
     public class PromptResult
     {
-        public PromptResult(bool ok, string text) { Ok = ok; Text = text; }
-        public bool Ok { get; }
+        public PromptResult(string text) { Text = text; }
         public string Text { get; }
     }
 
@@ -45,7 +44,7 @@ namespace Acr.UserDialogs
         class DeviceDialogs : IUserDialogs
         {
             public Task<PromptResult> PromptAsync(PromptConfig config) =>
-                Screen.Open(new Dialog { Title = config.Title, Message = config.Message, Accept = config.OkText, IsPrompt = true }, text => new PromptResult(true, text));
+                Screen.Open(new Dialog { Title = config.Title, Message = config.Message, Accept = config.OkText, IsPrompt = true }, text => new PromptResult(text));
 
             public IDisposable Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, object maskType = null)
             {
