@@ -37,6 +37,11 @@ namespace PMMobile.Tests
                 Assert.Contains("== Sync ==", Phone.After(output, "answer Yes"));
                 var settings = phone.Database.Table<Settings>().Single();
                 Assert.Equal(("TMWeb", "001234", "cubmaster"), (settings.Server, settings.CustomerNumber, settings.UserID));
+                phone.Server.Data["accounts"][2]["UnitNumber"] = 202; // the look-up of the TX units now fails on the server
+                output = phone.Run("tap Settings", "tap PackMaster Web 2.0 Settings", "tap Save Changes", "answer OK", "tap PackMaster Web 2.0 Settings",
+                    "tap Select Account", "pick 1 TX");
+                Assert.Contains("alert: Settings Saved", Phone.After(output, "tap Save Changes"));
+                Assert.Contains("alert: Download error |", Phone.After(output, "pick 1 TX"));
             }
         }
 
@@ -87,6 +92,9 @@ namespace PMMobile.Tests
                 Assert.DoesNotContain("Learn the Scout Law", Phone.After(output, "tap Clear Selected"));
                 Assert.Contains("row: Tiger - Earn the Cyber Chip", Phone.After(output, "tap Clear Selected"));
                 Assert.DoesNotContain("row:", Phone.After(output, "answer Yes"));
+                phone.Database.InsertAll(Enumerable.Range(1, 11).Select(n => new Changes { TELDEVIARecno = n.ToString(), ScoutName = "Scout " + n.ToString("00"),
+                    Item = "Bobcat", ItemNumber = "0", Description = "Oath " + n.ToString("00"), Value = "11/05/26" }));
+                Assert.Contains("row: ---Scout 02\nrow: Oath 02 | 11/05/26 (#00C000)\nrow: ---Scout 03", phone.Run("tap Sync", "tap ChangesBoard.png"));
             }
         }
     }
@@ -146,12 +154,15 @@ namespace PMMobile.Tests
         {
             using (var phone = new Phone())
             {
+                Scout(phone, "11")["LionElective0"] = "";
                 phone.SignIn();
                 var output = phone.Run("tap ScoutManagement300w.png", "tap Adams, Alex", "tap Advancement.png", "tap RankAdv.png", "tap LionBoard.png",
-                    "tap Core Adventures", "tap King of the Jungle", "tap Adventure Completed", "date 1 11/05/2026", "tap OK", "back", "back");
+                    "tap Core Adventures", "tap King of the Jungle", "tap Adventure Completed", "date 1 11/05/2026", "tap OK", "back", "back",
+                    "tap Elective Adventure", "tap Mountain Lion");
                 Assert.Contains("row: Fun on the Run | 09/17/26\nrow: King of the Jungle | __/__/__\n", Phone.After(output, "tap Core Adventures"));
                 Assert.Contains("row: Adventure Completed | 11/05/26 (#00C000)", Phone.After(output, "tap OK"));
                 Assert.Contains("row: Core Adventures | 11/05/26 (#00C000)", Phone.After(output, "back", 2));
+                Assert.Contains("alert: Error |", Phone.After(output, "tap Mountain Lion"));
             }
         }
 
@@ -161,11 +172,13 @@ namespace PMMobile.Tests
         {
             using (var phone = new Phone())
             {
+                Scout(phone, "13")["Nova1"] = "";
                 phone.SignIn();
                 var output = phone.Run("tap ScoutManagement300w.png", "tap Carter, Cody", "tap Advancement.png", "tap NovaBoard.png", "tap Science Everywhere",
-                    "tap Do two activities", "date 1 11/05/2026", "tap OK");
+                    "tap Do two activities", "date 1 11/05/2026", "tap OK", "back", "tap Tech Talk");
                 Assert.Contains("row: Science Everywhere | __/__/__\nrow: Tech Talk | __/__/__", Phone.After(output, "tap NovaBoard.png"));
                 Assert.Contains("row: Watch a science show | 10/01/26\nrow: Do two activities | 11/05/26 (#00C000)\nrow: Award Earned | __/__/__", Phone.After(output, "tap OK"));
+                Assert.Contains("alert: Error |", Phone.After(output, "tap Tech Talk"));
             }
         }
 
@@ -198,11 +211,12 @@ namespace PMMobile.Tests
             {
                 phone.SignIn();
                 var output = phone.Run("tap leader300w.png", "tap Evans, Eric", "tap MedicalInfo.png", "answer OK", "back", "tap Davis, Dana",
-                    "tap PersonalAdultBoard.png", "back", "tap MedicalInfo.png");
+                    "tap PersonalAdultBoard.png", "back", "tap MedicalInfo.png", "tap Phone: 512-555-0199", "answer Call");
                 Assert.Contains("row: Davis, Dana | Cubmaster\nrow: Evans, Eric | Den Leader", Phone.After(output, "tap leader300w.png"));
                 Assert.Contains("alert: Password Protected | Your PackMaster Web 'UserID' does not have access to this Adult's Medical data.", Phone.After(output, "tap MedicalInfo.png"));
                 Assert.Contains("label: Leadership: Cubmaster", Phone.After(output, "tap PersonalAdultBoard.png"));
                 Assert.Contains("label: Doctor: Dr. Green", Phone.After(output, "tap MedicalInfo.png", 2));
+                Assert.Contains("device: start android.intent.action.DIAL tel:512-555-0199", Phone.After(output, "answer Call"));
             }
         }
 
@@ -234,8 +248,9 @@ namespace PMMobile.Tests
             using (var phone = new Phone())
             {
                 phone.SignIn();
-                var output = phone.Run("tap MiscSign.png", "tap SMSBoard.png", "pick 1 Parents - Tiger Den", "tap Baker, Beth", "tap Compose msg", "back",
+                var output = phone.Run("tap MiscSign.png", "tap SMSBoard.png", "pick 1 Parents - Tiger Den", "tap Baker, Beth", "pick 1 All Parents", "tap Compose msg", "back",
                     "tap EmailBoard.png", "pick 1 All Scouts", "tap Baker, Ben", "tap CC", "pick 1 All Adults", "tap Davis, Dana", "tap Compose msg");
+                Assert.Contains("row: Baker, Beth (#0000FF)", Phone.After(output, "pick 1 All Parents"));
                 Assert.Contains("device: start android.intent.action.VIEW sms:512-555-0122", output);
                 Assert.Contains("device: start android.intent.action.SEND type=text/html email=ben@example.com cc=dana.davis@example.com bcc= subject=", output);
             }

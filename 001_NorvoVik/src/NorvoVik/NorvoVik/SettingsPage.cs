@@ -178,9 +178,17 @@ namespace NorvoVik
         using (UserDialogs.Instance.Loading("Loading..."))
         {
           String rawresp;
-          using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetUnits//LorlaNo//" + State).GetStreamAsync()))
+          try
           {
-            rawresp = tr.ReadToEnd();
+            using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetUnits//LorlaNo//" + State).GetStreamAsync()))
+            {
+              rawresp = tr.ReadToEnd();
+            }
+          }
+          catch (Exception ex)
+          {
+            await DisplayAlert("Download error", ex.Message, "OK");
+            return;
           }
           var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
@@ -216,9 +224,17 @@ namespace NorvoVik
         using (UserDialogs.Instance.Loading("Loading..."))
         {
           String rawresp;
-          using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetCities//LorlaNo//" + State + "//" + UnitNum).GetStreamAsync()))
+          try
           {
-            rawresp = tr.ReadToEnd();
+            using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetCities//LorlaNo//" + State + "//" + UnitNum).GetStreamAsync()))
+            {
+              rawresp = tr.ReadToEnd();
+            }
+          }
+          catch (Exception ex)
+          {
+            await DisplayAlert("Download error", ex.Message, "OK");
+            return;
           }
           var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
@@ -252,9 +268,17 @@ namespace NorvoVik
         using (UserDialogs.Instance.Loading("Loading..."))
         {
           String rawresp;
-          using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetCities//LorlaNo//" + State + "//" + UnitNum + "//" + City).GetStreamAsync()))
+          try
           {
-            rawresp = tr.ReadToEnd();
+            using (TextReader tr = new StreamReader(await ("http://sync.example//api//sync//GetCities//LorlaNo//" + State + "//" + UnitNum + "//" + City).GetStreamAsync()))
+            {
+              rawresp = tr.ReadToEnd();
+            }
+          }
+          catch (Exception ex)
+          {
+            await DisplayAlert("Download error", ex.Message, "OK");
+            return;
           }
           var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
@@ -322,7 +346,7 @@ namespace NorvoVik
 
     private void NotGotCustomer(string customer="")
     {
-      Customer = "";
+      Customer = customer;
       PickerCustomer.IsVisible = false;
       PickerCity.IsVisible = false;
       PickerUnitNum.IsVisible = false;

@@ -75,6 +75,8 @@ namespace NorvoVik
                 using (UserDialogs.Instance.Loading("Syncing...", null, null, true))
                 {
                     await syncData();
+                    if (Device.OS == TargetPlatform.iOS)
+                        DependencyService.Get<KeepAwakeService>().KeepAwake(false);
                 }
             };
             image.GestureRecognizers.Add(tapGestureRecognizer);
@@ -192,10 +194,6 @@ namespace NorvoVik
                 {
                     DisplayAlert("Sync Complete", "Sync Complete", "OK");
                 }
-
-
-                if (Device.OS == TargetPlatform.iOS)
-                    DependencyService.Get<KeepAwakeService>().KeepAwake(false);
             }
         }
 

@@ -292,14 +292,14 @@ namespace NorvoVik
             PickerType.SelectedIndex = 0;
         }
 
-        private async void LoadActivityLevels()
+        private void LoadActivityLevels()
         {
             string der = App.Database.GetMiscLabels().DenNames;
             List<string> LevelList = der.Split('\t').ToList<string>();
 
             PickerLevel.Items.Add("Pack");
 
-            Permissions P = await TELDEVIAFunctions.GetPermissions();
+            Permissions P = TELDEVIAFunctions.GetPermissions().Result;
             string[] perms = P.ScoutList.Split(',')[0].Split('\t');
             string DenName = "";
             if (perms[0] == "den") DenName = LevelList[Convert.ToInt32(perms[1]) - 1];

@@ -65,7 +65,7 @@ namespace NorvoVik
             data.ItemsSource = LoadList();
         }
 
-        private async void LoadPicker()
+        private void LoadPicker()
         {
 
             picker = new Formats.TMPicker
@@ -75,7 +75,7 @@ namespace NorvoVik
 
             string names = App.Database.GetMiscLabels().DenNames;
             List<string> LevelList = names.Split('\t').ToList();
-            permission = await TELDEVIAFunctions.GetPermissions();
+            permission = TELDEVIAFunctions.GetPermissions().Result;
 
             string[] CurList;
             string CurDen = "";

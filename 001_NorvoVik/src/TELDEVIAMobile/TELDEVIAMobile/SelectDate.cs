@@ -51,6 +51,7 @@ namespace NorvoVik
             change.ItemNumber = _ItemNumber;
             change.Value = datePicker.Date.ToString();
             change.Uploaded = false;
+            TELDEVIAFunctions.SaveChange(change, false);
         }
     }
 }

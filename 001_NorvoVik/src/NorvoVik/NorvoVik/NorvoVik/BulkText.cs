@@ -374,7 +374,7 @@ namespace NorvoVik
 
                 foreach (MultiSelectData d in listitems)
                 {
-                    if (selectedMembers.FindIndex(m=>m.Id==d.Id && m.Name==d.Name) != -1)
+                    if (selectedMembers.FindIndex(m=>m.Recno==d.Recno && m.Name==d.Name) != -1)
                     {
                         d.Color = Color.Blue;
                     }

@@ -103,6 +103,7 @@ namespace NorvoVik
             catch (Exception ex)
             {
                 var x = ex.InnerException;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         private async void LV_ItemTapped(object sender, ItemTappedEventArgs e)

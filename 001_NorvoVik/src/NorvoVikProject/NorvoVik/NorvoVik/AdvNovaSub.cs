@@ -103,6 +103,7 @@ namespace NorvoVik
                         catch (Exception ex)
                         {
                             var x = ex.InnerException;
+                            throw;
                         }
                     });                 
                     var Scout = new TMLabel(true);
@@ -118,6 +119,7 @@ namespace NorvoVik
             catch (Exception ex)
             {
                 var x = ex.InnerException;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         void button_Clicked(object sender, System.EventArgs e)

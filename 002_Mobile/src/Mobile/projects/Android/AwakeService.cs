@@ -12,7 +12,7 @@ namespace NorvoVik.Droid
             if (awake)
                 act.Window.SetFlags (Android.Views.WindowManagerFlags.KeepScreenOn, Android.Views.WindowManagerFlags.KeepScreenOn);
             else
-                act.Window.SetFlags (Android.Views.WindowManagerFlags.AllowLockWhileScreenOn, Android.Views.WindowManagerFlags.AllowLockWhileScreenOn);
+                act.Window.SetFlags (Android.Views.WindowManagerFlags.AllowLockWhileScreenOn, Android.Views.WindowManagerFlags.AllowLockWhileScreenOn | Android.Views.WindowManagerFlags.KeepScreenOn);
         }
     }
 }

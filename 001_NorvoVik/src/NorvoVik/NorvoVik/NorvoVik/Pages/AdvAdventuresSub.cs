@@ -114,7 +114,7 @@ namespace NorvoVik
                         catch (Exception e)
                         {
                             var message = e.InnerException;
-
+                            throw;
                         }
 
                     });
@@ -135,6 +135,7 @@ namespace NorvoVik
             catch (Exception e)
             {
                 var message = e.InnerException;
+                await DisplayAlert("Error", e.Message, "OK");
             }
         }
 

@@ -80,7 +80,7 @@ namespace NorvoVik.Views
                     ChangesCellData tdata = new ChangesCellData();
                     tdata.name = "---" + scoutnames[ctr];
                     tdata.id = -1;
-                    tdata.SortString = ctr.ToString() + "0" + tdata.name;
+                    tdata.SortString = ctr.ToString("00000") + "0" + tdata.name;
                     names.Add(tdata);
                     for (int ctr2=0; ctr2 < changelist.Count; ctr2++)
                     {
@@ -97,12 +97,12 @@ namespace NorvoVik.Views
                             }
                             if (changelist[ctr2].Uploaded == true)
                             {
-                                tadata.SortString = ctr.ToString() + tadata.name + "1" + tadata.date;
+                                tadata.SortString = ctr.ToString("00000") + tadata.name + "1" + tadata.date;
                                 tadata.color = Changes.ColorUploaded;
                             }
                             else
                             {
-                                tadata.SortString = ctr.ToString() + tadata.name + "0" + tadata.date;
+                                tadata.SortString = ctr.ToString("00000") + tadata.name + "0" + tadata.date;
                                 tadata.color = Changes.ColorNotUploaded;
                             }
                             

@@ -210,7 +210,7 @@ namespace NorvoVik
 				PhoneClicked(name, number);
 			};
 
-			if (Device.Idiom == TargetIdiom.Tablet)
+			if (Device.Idiom == TargetIdiom.Phone)
 			{
 				phone.GestureRecognizers.Add(tapGestureRecognizer);
 			}
