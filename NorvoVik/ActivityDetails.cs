@@ -9,18 +9,18 @@ namespace NorvoVik
 	public class ActivityDetails : TMContentPage
 	{
 		Activity _activity;
-		TMHeader hdr1 = new TMHeader(true);
-		TMLabel lbl1 = new TMLabel(true);
+		TMHeader header = new TMHeader(true);
+		TMLabel details = new TMLabel(true);
 
 		private async void LoadToolBar()
 		{
-			ToolbarItem ti1 = new ToolbarItem
+			ToolbarItem homeButton = new ToolbarItem
 			{
 				Icon = "home.png",
 				Name = "Home",
 				Command = new Command(goHome)
 			};
-			this.ToolbarItems.Add(ti1);
+			this.ToolbarItems.Add(homeButton);
 		}
 		private async void goHome()
 		{
@@ -48,18 +48,18 @@ namespace NorvoVik
 					await Navigation.PushAsync(new Attendance(_activity));
 				}
 			};
-			TMStackLayout sl1 = new TMStackLayout(false, true);
-			sl1.Children.Add(hdr1);
-			sl1.Children.Add(lbl1);
-			sl1.Children.Add(edit);
-			sl1.Children.Add(attendance);
-			Content = sl1;
+			TMStackLayout stack = new TMStackLayout(false, true);
+			stack.Children.Add(header);
+			stack.Children.Add(details);
+			stack.Children.Add(edit);
+			stack.Children.Add(attendance);
+			Content = stack;
 		}
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
-			hdr1.Text = _activity.Name;
-			lbl1.Text = _activity.Details;
+			header.Text = _activity.Name;
+			details.Text = _activity.Details;
 		}
 		private async Task<bool> CanWrite()
 		{

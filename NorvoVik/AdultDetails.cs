@@ -9,13 +9,13 @@ namespace NorvoVik
 	{
 		private async void LoadToolBar()
 		{
-            ToolbarItem ti1 = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
 			{
 				Icon = "home.png",
 				Name = "Home",
 				Command = new Command(goHome)
 			};
-			this.ToolbarItems.Add(ti1);
+			this.ToolbarItems.Add(homeButton);
 			
 		}
 		private async void goHome()
@@ -25,7 +25,7 @@ namespace NorvoVik
 		public AdultDetails(Adult adult) : base(true)
 		{
 			LoadToolBar();
-			TMHeader hdr1 = new TMHeader(true) { Text = adult.Name };
+			TMHeader header = new TMHeader(true) { Text = adult.Name };
 
 			Title = "Adult Management";
 
@@ -87,10 +87,10 @@ namespace NorvoVik
 				}
 			};
 			ImageAdultMedical.GestureRecognizers.Add(tapGestureRecognizer);
-			NorvoVik.Formats.TMStackLayout sl1 = new TMStackLayout(false, true);
-			sl1.Children.Add(hdr1);
-			sl1.Children.Add(mygrid);
-			Content = sl1;
+			TMStackLayout stack = new TMStackLayout(false, true);
+			stack.Children.Add(header);
+			stack.Children.Add(mygrid);
+			Content = stack;
 		}
 	}
 }

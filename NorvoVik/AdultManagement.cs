@@ -11,13 +11,13 @@ namespace NorvoVik
 		private TMTextCellListView LV;
 		private async void LoadToolBar()
 		{
-			ToolbarItem ti1 = new ToolbarItem
+			ToolbarItem homeButton = new ToolbarItem
 			{
 				Icon = "home.png",
 				Name = "Home",
 				Command = new Command(goHome)
 			};
-			this.ToolbarItems.Add(ti1);
+			this.ToolbarItems.Add(homeButton);
 		}
 		private async void goHome()
 		{
@@ -26,7 +26,7 @@ namespace NorvoVik
 		public AdultManagement() : base(true)
 		{
 			LoadToolBar();
-			TMHeader hdr1 = new TMHeader(true) { Text = "Select Adult..." };
+			TMHeader header = new TMHeader(true) { Text = "Select Adult..." };
 
 			Title = "Adult Management";
 			LV = new TMTextCellListView();
@@ -42,10 +42,10 @@ namespace NorvoVik
 				Navigation.PushAsync(new AdultDetails(adult));
 				LV.SelectedItem = null;
 			};
-			NorvoVik.Formats.TMStackLayout sl1 = new TMStackLayout(true, true);
-			sl1.Children.Add(hdr1);
-			sl1.Children.Add(LV);
-			Content = sl1;
+			TMStackLayout stack = new TMStackLayout(true, true);
+			stack.Children.Add(header);
+			stack.Children.Add(LV);
+			Content = stack;
 		}
 	}
 }

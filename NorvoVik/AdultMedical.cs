@@ -9,13 +9,13 @@ namespace NorvoVik
 	{
 		private async void LoadToolBar()
 		{
-			ToolbarItem ti1 = new ToolbarItem
+			ToolbarItem homeButton = new ToolbarItem
 			{
 				Icon = "home.png",
 				Name = "Home",
 				Command = new Command(goHome)
 			};
-			this.ToolbarItems.Add(ti1);
+			this.ToolbarItems.Add(homeButton);
 
 		}
 		private async void goHome()
@@ -26,151 +26,151 @@ namespace NorvoVik
 		public AdultMedical(Adult adult) : base(true)
 		{
 			LoadToolBar();
-			TMHeader hdr1 = new TMHeader(true) { Text = "Adult Medical" };
-			TMLabel Label1;
+			TMHeader header = new TMHeader(true) { Text = "Adult Medical" };
+			TMLabel label;
 
 			Title = "Adult Medical";
 
-			NorvoVik.Formats.TMStackLayout mygrid = new NorvoVik.Formats.TMStackLayout(false, true);
-			Label1 = new TMLabel(true)
+			TMStackLayout outerStack = new TMStackLayout(false, true);
+			label = new TMLabel(true)
 			{
 				Text = adult.Name
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = " "
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Emergency Contact 1: " + adult.Contact1Name
 			};
-			mygrid.Children.Add(Label1);
-			mygrid.Children.Add(AddPhone("Phone", adult.Contact1Number, adult.Contact1Name));
+			outerStack.Children.Add(label);
+			outerStack.Children.Add(AddPhone("Phone", adult.Contact1Number, adult.Contact1Name));
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Emergency Contact 2: " + adult.Contact2Name
 			};
-			mygrid.Children.Add(Label1);
-			mygrid.Children.Add(AddPhone("Phone", adult.Contact2Number, adult.Contact2Name));
+			outerStack.Children.Add(label);
+			outerStack.Children.Add(AddPhone("Phone", adult.Contact2Number, adult.Contact2Name));
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = " "
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Doctor: " + adult.DoctorName
 			};
-			mygrid.Children.Add(Label1);
-			mygrid.Children.Add(AddPhone("Phone", adult.DoctorNumber, adult.DoctorName));
+			outerStack.Children.Add(label);
+			outerStack.Children.Add(AddPhone("Phone", adult.DoctorNumber, adult.DoctorName));
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = " "
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Insurance Co: " + adult.Insurance
 			};
-			mygrid.Children.Add(Label1);
-			Label1 = new TMLabel(true)
+			outerStack.Children.Add(label);
+			label = new TMLabel(true)
 			{
 				Text = "Policy Number: " + adult.PolicyNumber
 			};
-			mygrid.Children.Add(Label1);
-			Label1 = new TMLabel(true)
+			outerStack.Children.Add(label);
+			label = new TMLabel(true)
 			{
 				Text = "Policy Group: " + adult.PolicyGroup
 			};
-			mygrid.Children.Add(Label1);
-			mygrid.Children.Add(AddPhone("Phone", adult.InsuranceNumber,adult.Insurance));
+			outerStack.Children.Add(label);
+			outerStack.Children.Add(AddPhone("Phone", adult.InsuranceNumber,adult.Insurance));
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = " "
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Medications: " + adult.Medications
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Allergies: " + adult.Allergies
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Other: " + adult.Other
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Tetanus: " + adult.Tetanus
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Form A: " + adult.FormA
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 			
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Form B: " + adult.FormB
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Form C: " + adult.FormC
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			Label1 = new TMLabel(true)
+			label = new TMLabel(true)
 			{
 				Text = "Form D: " + adult.FormD
 			};
-			mygrid.Children.Add(Label1);
+			outerStack.Children.Add(label);
 
-			TMScrollView sv1 = new TMScrollView(true);
+			TMScrollView contentView = new TMScrollView(true);
 
-			NorvoVik.Formats.TMStackLayout sl1 = new TMStackLayout(false, true);
-			sl1.Children.Add(hdr1);
-			sl1.Children.Add(mygrid);
-			sv1.Content = sl1;
-			Content = sv1;
+			TMStackLayout stack = new TMStackLayout(false, true);
+			stack.Children.Add(header);
+			stack.Children.Add(outerStack);
+			contentView.Content = stack;
+			Content = contentView;
 		}
 		private async void PhoneClicked(string name, string number)
 		{
-			var val = "";
+			var result = "";
 			if (await DisplayAlert("Call or Text", "Would you like to call or text " + number + "?", "Call", "Text"))
 			{
-				val = TELDEVIAFunctions.Call(name, number);
+				result = TELDEVIAFunctions.Call(name, number);
 			}
 			else
 			{
-				val = TELDEVIAFunctions.Text(number);
+				result = TELDEVIAFunctions.Text(number);
 			}
 
-			if (val != "")
+			if (result != "")
 			{
-				await DisplayAlert("error", val, "OK");
+				await DisplayAlert("error", result, "OK");
 			}
 		}
 		private async void EmailClicked(string email)

@@ -14,13 +14,13 @@ namespace NorvoVik
         /// </summary>
         private async void LoadToolBar()
         {
-            var SaveToolBar = new ToolbarItem
+            var homeButton = new ToolbarItem
                 {
                     Icon = "home.png",
                     Name = "Home",
                     Command = new Command(goHome)
                 };
-            ToolbarItems.Add(SaveToolBar);
+            ToolbarItems.Add(homeButton);
         }
         private async void goHome()
         {
@@ -35,56 +35,56 @@ namespace NorvoVik
             TMHeader Header = new TMHeader(true);
             Header.Text = "Adult Personal";
             Title = "Adult Personal";
-            var layout1 = new TMStackLayout(false,true);
-            TMLabel xx = new TMLabel(true);
-            xx.Text = adult.Name;
-            layout1.Children.Add(xx);
+            var outerStack = new TMStackLayout(false,true);
+            TMLabel namelabel = new TMLabel(true);
+            namelabel.Text = adult.Name;
+            outerStack.Children.Add(namelabel);
             TMLabel bsa = new TMLabel(true);
             bsa.Text = "BSA ID: " + adult.BSAID;
-            layout1.Children.Add(bsa);
+            outerStack.Children.Add(bsa);
             TMLabel spouse = new TMLabel(true);
             spouse.Text = "Spouse: " + adult.Spouse;
-            layout1.Children.Add(spouse);
+            outerStack.Children.Add(spouse);
             Label lbaddress1 = new TMLabel(true);
             lbaddress1.Text = adult.Address1;
-            layout1.Children.Add(lbaddress1);
+            outerStack.Children.Add(lbaddress1);
             if (adult.Address2 != "")
             {
                 Label lbaddress2 = new TMLabel(true);
                 lbaddress2.Text = adult.Address2;
-                layout1.Children.Add(lbaddress2);
+                outerStack.Children.Add(lbaddress2);
             }
             TMLabel lbcsz = new TMLabel(true);
             lbcsz.Text = adult.City + " " + adult.State + " " + adult.Zip;
-            layout1.Children.Add(lbcsz);
+            outerStack.Children.Add(lbcsz);
             if (!string.IsNullOrEmpty(adult.Phone1Number))
             {
-                layout1.Children.Add(AddPhone(adult.Phone1Type, adult.Phone1Number, adult.Name));
+                outerStack.Children.Add(AddPhone(adult.Phone1Type, adult.Phone1Number, adult.Name));
             }
             if (!string.IsNullOrEmpty(adult.Phone2Number))
             {
-                layout1.Children.Add(AddPhone(adult.Phone2Type, adult.Phone2Number, adult.Name));
+                outerStack.Children.Add(AddPhone(adult.Phone2Type, adult.Phone2Number, adult.Name));
             }
             if (!string.IsNullOrEmpty(adult.Phone3Number))
             {
-                layout1.Children.Add(AddPhone(adult.Phone3Type, adult.Phone3Number, adult.Name));
+                outerStack.Children.Add(AddPhone(adult.Phone3Type, adult.Phone3Number, adult.Name));
             }
             if (!string.IsNullOrEmpty(adult.Phone4Number))
             {
-                layout1.Children.Add(AddPhone(adult.Phone4Type, adult.Phone4Number, adult.Name));
+                outerStack.Children.Add(AddPhone(adult.Phone4Type, adult.Phone4Number, adult.Name));
             }
 
             if (!string.IsNullOrEmpty(adult.Email1))
             {
-                layout1.Children.Add(AddEmail(adult.Email1));
+                outerStack.Children.Add(AddEmail(adult.Email1));
             }
             if (!string.IsNullOrEmpty(adult.Email2))
             {
-                layout1.Children.Add(AddEmail(adult.Email2));
+                outerStack.Children.Add(AddEmail(adult.Email2));
             }
-            var xlabel = new TMLabel(true);
-            xlabel.Text = " ";
-            layout1.Children.Add(xlabel);
+            var emptylabel = new TMLabel(true);
+            emptylabel.Text = " ";
+            outerStack.Children.Add(emptylabel);
             string leader = "";
             if (!string.IsNullOrEmpty(adult.LeaderPOS1))
             {
@@ -102,15 +102,15 @@ namespace NorvoVik
             {
                 leader = leader + " / " + adult.LeaderPOS4;
             }
-            var ldlabel = new TMLabel(true);
-            ldlabel.Text = "Leadership: " + leader;
-            layout1.Children.Add(ldlabel);
+            var leaderlabel = new TMLabel(true);
+            leaderlabel.Text = "Leadership: " + leader;
+            outerStack.Children.Add(leaderlabel);
 
             var scroll = new TMScrollView(true);
-            var layout2 = new TMStackLayout(false, true);
-            layout2.Children.Add(Header);
-            layout2.Children.Add(layout1);
-            scroll.Content = layout2;
+            var stack = new TMStackLayout(false, true);
+            stack.Children.Add(Header);
+            stack.Children.Add(outerStack);
+            scroll.Content = stack;
             Content = scroll;
         }
         /// <summary>
