@@ -23,11 +23,11 @@ namespace NorvoVik
             PickerAwards.Title = "Special Awards";
             PickerAwards.VerticalOptions = LayoutOptions.CenterAndExpand;
 
-            List<string> val = pageData.pageAdvanceLabels.SpecialAwards.Split(new char[] { '\t' }).ToList<string>(); // tab delimited
-            val.Sort();
-            for (int i = 0; i < val.Count; i++)
+            List<string> awards = pageData.pageAdvanceLabels.SpecialAwards.Split(new char[] { '\t' }).ToList<string>(); // tab delimited
+            awards.Sort();
+            for (int i = 0; i < awards.Count; i++)
             {
-                PickerAwards.Items.Add(val[i]);
+                PickerAwards.Items.Add(awards[i]);
             }
 
             if (PickerAwards.Items.Count > 0)
@@ -51,8 +51,8 @@ namespace NorvoVik
                 Format = "MM/dd/yy",
             };
 
-            Button buttonAwarded = new Button();
-            buttonAwarded.Clicked += (s, e) =>
+            Button buttonClear = new Button();
+            buttonClear.Clicked += (s, e) =>
             {
                 if (PickerAwards.SelectedIndex == -1)
                 {
@@ -64,23 +64,23 @@ namespace NorvoVik
                     Description = PickerAwards.Items[PickerAwards.SelectedIndex], Value = "__/__/__" };
                 DateChanged(change);
             };
-            buttonAwarded.Text = "Clear Date";
+            buttonClear.Text = "Clear Date";
 
-            Button buttonMyDate = new Button();
-            buttonMyDate.Clicked += (s, e) => 
+            Button buttonOK = new Button();
+            buttonOK.Clicked += (s, e) => 
             {
                 Changes change = new Changes { ID = Id, TELDEVIARecno = pageData.pageScout.TELDEVIARecno, ScoutName = pageData.pageScout.Name, Item = "SpecialAward", ItemNumber = " ", 
                 Description = PickerAwards.Items[PickerAwards.SelectedIndex], Value= _datepicker.Date.ToString("MM/dd/yy")};
                 DateChanged(change);
             };
-            buttonMyDate.Text = "OK";
+            buttonOK.Text = "OK";
 
             stacklayout.Children.Add(LabelHeader);
             stacklayout.Children.Add(LabelAward);
             stacklayout.Children.Add(PickerAwards);
             stacklayout.Children.Add(_datepicker);
-            stacklayout.Children.Add(buttonAwarded);
-            stacklayout.Children.Add(buttonMyDate);
+            stacklayout.Children.Add(buttonClear);
+            stacklayout.Children.Add(buttonOK);
 
             stacklayout.Spacing = 15;
 

@@ -37,14 +37,14 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem ti = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Xamarin.Forms.Command(goHome)
             };
 
-            this.ToolbarItems.Add(ti);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()
@@ -72,60 +72,60 @@ namespace NorvoVik
 
                         var advancements = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, _adventure);
 
-                        List<string> DatesArray = new List<string>();
+                        List<string> LabelsArray = new List<string>();
 
                         if (_adventure == "LionCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.LionCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.LionCore.Split('\t').ToList();
                         }
                         if (_adventure == "LionElective")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.LionElective.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.LionElective.Split('\t').ToList();
                         }
                         if (_adventure == "TigerCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.TigerCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.TigerCore.Split('\t').ToList();
                         }
                         if (_adventure == "TigerElective")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.TigerElective.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.TigerElective.Split('\t').ToList();
                         }
                         if (_adventure == "WolfCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.WolfCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.WolfCore.Split('\t').ToList();
                         }
                         if (_adventure == "WolfElective")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.WolfElective.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.WolfElective.Split('\t').ToList();
                         }
                         if (_adventure == "BearCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.BearCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.BearCore.Split('\t').ToList();
                         }
                         if (_adventure == "BearElective")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.BearElective.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.BearElective.Split('\t').ToList();
                         }
                         if (_adventure == "WebelosCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.WebelosCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.WebelosCore.Split('\t').ToList();
                         }
                         if (_adventure == "WebelosElective")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.WebelosElective.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.WebelosElective.Split('\t').ToList();
                         }
                         if (_adventure == "ArrowCore")
                         {
-                            DatesArray = _pageData.pageAdvanceLabels.ArrowCore.Split('\t').ToList();
+                            LabelsArray = _pageData.pageAdvanceLabels.ArrowCore.Split('\t').ToList();
                         }
                         var Items = new List<NameDateData>();
 
-                        for (int i = 0; i < DatesArray.Count; i++)
+                        for (int i = 0; i < LabelsArray.Count; i++)
                         {
-                            if (!string.IsNullOrEmpty(DatesArray[i]))
+                            if (!string.IsNullOrEmpty(LabelsArray[i]))
                             {
                                 var item = new NameDateData();
-                                item.name = DatesArray[i];
+                                item.name = LabelsArray[i];
                                 item.date = advancements[i];
                                 item.id = i;
 

@@ -38,7 +38,7 @@ namespace NorvoVik
         {
             var home = new ToolbarItem()
             {
-                Icon = (FileImageSource)"home.png",
+                Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome),
             };
@@ -67,13 +67,9 @@ namespace NorvoVik
                     {
                         try
                         {
-                            var test = _pageData.pageAdv;
-                            var type = test.GetType();
-                            List<string> test2 = type.GetTypeInfo().GetDeclaredProperty(_adventure).GetValue(test).ToString().Split('\t').ToList();
+                            List<string> dates = _pageData.pageAdv.GetType().GetTypeInfo().GetDeclaredProperty(_adventure).GetValue(_pageData.pageAdv).ToString().Split('\t').ToList();
 
-                            var test3 = _pageData.pageAdvanceLabels;
-                            var typeX = test3.GetType();
-                            AdventureNames = typeX.GetTypeInfo().GetDeclaredProperty(_adventure).GetValue(test3).ToString().Split('\t').ToList();
+                            AdventureNames = _pageData.pageAdvanceLabels.GetType().GetTypeInfo().GetDeclaredProperty(_adventure).GetValue(_pageData.pageAdvanceLabels).ToString().Split('\t').ToList();
 
 
                             CheckAdventures(id);
@@ -89,18 +85,18 @@ namespace NorvoVik
                                     mainData.name = AdventureNames[i];
                                     if(mainData.name[mainData.name.Length-1] != ' ')
                                     {
-                                        mainData.date = TELDEVIAFunctions.RDate(test2[i]);
+                                        mainData.date = TELDEVIAFunctions.RDate(dates[i]);
                                     }
                                    
                                     mainData.id = i;
                                     Changes tempChange = new Changes() { TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = _adventure, ItemNumber = mainData.id.ToString()};
-                                    Changes come = TELDEVIAFunctions.CheckChanges(tempChange);
-                                    if (come != null)
+                                    Changes change = TELDEVIAFunctions.CheckChanges(tempChange);
+                                    if (change != null)
                                     {
                                         mainData.color = Changes.ColorNotUploaded;
-                                        if (come.Uploaded)
+                                        if (change.Uploaded)
                                             mainData.color = Changes.ColorUploaded;
-                                        mainData.date = come.Value;
+                                        mainData.date = change.Value;
                                     }
                                     advDataviewData.Add(mainData);
                                 }
@@ -232,14 +228,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Lion.Split('\t');
             var dates = _pageData.pageAdv.Lion.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "LionCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "LionCore");
             List<string> LionRequiredWork = _pageData.pageAdvanceLabels.LionCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == LionRequiredWork.Count())
+            if (coreDates.Count() == LionRequiredWork.Count())
             {
-                DateTime LionCore = asdf.Max();
+                DateTime LionCore = coreDates.Max();
 
                 Changes LionCoreChange = new Changes();
                 LionCoreChange.Description = "Lion - " + dateLabels[0];
@@ -272,22 +268,22 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Lion.Split('\t');
             var dates = _pageData.pageAdv.Lion.Split('\t');
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "LionElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "LionElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
 
-            asdfa.Sort();
+            electiveDates.Sort();
 
             //Elective
-            if (asdfa.Count() > 0)
+            if (electiveDates.Count() > 0)
             {
-                DateTime AOLa = asdfa[0];
+                DateTime LionElective = electiveDates[0];
                 Changes LionElectiveChange = new Changes();
                 LionElectiveChange.Description = "Lion - " + dateLabels[1];
                 LionElectiveChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
                 LionElectiveChange.Item = "Lion";
                 LionElectiveChange.ItemNumber = "1";
-                LionElectiveChange.Value = AOLa.ToString("MM/dd/yy");
+                LionElectiveChange.Value = LionElective.ToString("MM/dd/yy");
                 LionElectiveChange.ScoutName = _pageData.pageScout.Name;
-                if (AOLa.ToString("MM/dd/yy") != dates[1])
+                if (LionElective.ToString("MM/dd/yy") != dates[1])
                 {
                     TELDEVIAFunctions.SaveChange(LionElectiveChange, true);
                 }
@@ -310,14 +306,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Tiger.Split('\t');
             var dates = _pageData.pageAdv.Tiger.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "TigerCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "TigerCore");
             List<string> TigerRequiredWork = _pageData.pageAdvanceLabels.TigerCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == TigerRequiredWork.Count())
+            if (coreDates.Count() == TigerRequiredWork.Count())
             {
-                DateTime TigerCore = asdf.Max();
+                DateTime TigerCore = coreDates.Max();
 
                 Changes TigerCoreChange = new Changes();
                 TigerCoreChange.Description = "Tiger - " + dateLabels[0];
@@ -350,14 +346,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Tiger.Split('\t');
             var dates = _pageData.pageAdv.Tiger.Split('\t');
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "TigerElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "TigerElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
 
-            asdfa.Sort();
+            electiveDates.Sort();
 
             //Elective
-            if (asdfa.Count() > 0)
+            if (electiveDates.Count() > 0)
             {
-                DateTime TigerElectiveDate = asdfa[0];
+                DateTime TigerElectiveDate = electiveDates[0];
                 Changes TigerElectiveChange = new Changes();
                 TigerElectiveChange.Description = "Tiger - " + dateLabels[1];
                 TigerElectiveChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
@@ -389,14 +385,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Wolf.Split('\t');
             var dates = _pageData.pageAdv.Wolf.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WolfCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WolfCore");
             List<string> WolfRequiredWork = _pageData.pageAdvanceLabels.WolfCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == WolfRequiredWork.Count())
+            if (coreDates.Count() == WolfRequiredWork.Count())
             {
-                DateTime WolfCore = asdf.Max();
+                DateTime WolfCore = coreDates.Max();
 
                 Changes WolfCoreChange = new Changes();
                 WolfCoreChange.Description = "Wolf - " + dateLabels[0];
@@ -436,14 +432,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Wolf.Split('\t');
             var dates = _pageData.pageAdv.Wolf.Split('\t');
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WolfElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WolfElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
 
-            asdfa.Sort();
+            electiveDates.Sort();
 
             //Elective
-            if (asdfa.Count() > 0)
+            if (electiveDates.Count() > 0)
             {
-                DateTime WolfElective = (asdfa[0]);
+                DateTime WolfElective = electiveDates[0];
                 Changes WolfElectiveChange = new Changes();
                 WolfElectiveChange.Description = "Wolf - " + dateLabels[1];
                 WolfElectiveChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
@@ -475,14 +471,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Bear.Split('\t');
             var dates = _pageData.pageAdv.Bear.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "BearCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "BearCore");
             List<string> BearRequiredWork = _pageData.pageAdvanceLabels.BearCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == BearRequiredWork.Count())
+            if (coreDates.Count() == BearRequiredWork.Count())
             {
-                DateTime BearCore = asdf.Max();
+                DateTime BearCore = coreDates.Max();
 
                 Changes BearCoreChange = new Changes();
                 BearCoreChange.Description = "Bear - " + dateLabels[0];
@@ -515,14 +511,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Bear.Split('\t');
             var dates = _pageData.pageAdv.Bear.Split('\t');
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "BearElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "BearElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
 
-            asdfa.Sort();
+            electiveDates.Sort();
 
             //Elective
-            if (asdfa.Count() > 0)
+            if (electiveDates.Count() > 0)
             {
-                DateTime BearElective = asdfa[0];
+                DateTime BearElective = electiveDates[0];
                 Changes BearElectiveChange = new Changes();
                 BearElectiveChange.Description = "Bear - " + dateLabels[1];
                 BearElectiveChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
@@ -554,14 +550,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Webelos.Split('\t');
             var dates = _pageData.pageAdv.Webelos.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosCore");
             List<string> WebelosRequiredWork = _pageData.pageAdvanceLabels.WebelosCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == WebelosRequiredWork.Count())
+            if (coreDates.Count() == WebelosRequiredWork.Count())
             {
-                DateTime WebelosCore = asdf.Max();
+                DateTime WebelosCore = coreDates.Max();
 
                 Changes WebelosCoreChange = new Changes();
                 WebelosCoreChange.Description = "Webelos - " + dateLabels[1];
@@ -595,8 +591,8 @@ namespace NorvoVik
             var dateLabels = _pageData.pageAdvanceLabels.Webelos.Split('\t');
             var dates = _pageData.pageAdv.Webelos.Split('\t');
 
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
-            asdfa.Sort();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            electiveDates.Sort();
             string SkipWebelos = "no";
             if (_pageData.pageAdv.SkipWebelos != null)
                 SkipWebelos = _pageData.pageAdv.SkipWebelos;
@@ -607,9 +603,9 @@ namespace NorvoVik
                 return;
             }
             //Elective
-            if (asdfa.Count() > 0)
+            if (electiveDates.Count() > 0)
             {
-                DateTime WebelosElective = asdfa[0];
+                DateTime WebelosElective = electiveDates[0];
                 Changes WebelosElectiveChange = new Changes();
                 WebelosElectiveChange.Description = "Webelos - " + dateLabels[2];
                 WebelosElectiveChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
@@ -641,14 +637,14 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Arrow.Split('\t');
             var dates = _pageData.pageAdv.Arrow.Split('\t');
-            List<string> asdfls = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "ArrowCore");
+            List<string> completeDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "ArrowCore");
             List<string> ArrowCoreRequiredWork = _pageData.pageAdvanceLabels.ArrowCore.Split('\t').ToList();
 
-            var asdf = asdfls.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
+            var coreDates = completeDates.Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d));
 
-            if (asdf.Count() == ArrowCoreRequiredWork.Count())
+            if (coreDates.Count() == ArrowCoreRequiredWork.Count())
             {
-                DateTime ArrowCore = asdf.Max();
+                DateTime ArrowCore = coreDates.Max();
 
                 Changes ArrowCoreChange = new Changes();
                 ArrowCoreChange.Description = "Arrow - " + dateLabels[1];
@@ -681,8 +677,8 @@ namespace NorvoVik
         {
             var dateLabels = _pageData.pageAdvanceLabels.Arrow.Split('\t');
             var dates = _pageData.pageAdv.Arrow.Split('\t');
-            var asdfa = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
-            asdfa.Sort();
+            var electiveDates = TELDEVIAFunctions.GetAdventureCompleteDates(_pageData.pageAdv, "WebelosElective").Where(d => TELDEVIAFunctions.IsDate(d)).Select(d => Convert.ToDateTime(d)).ToList();
+            electiveDates.Sort();
             string SkipWebelos = "no";
             if (_pageData.pageAdv.SkipWebelos != null)
                 SkipWebelos = _pageData.pageAdv.SkipWebelos;
@@ -690,9 +686,9 @@ namespace NorvoVik
             if (SkipWebelos == "yes" || TELDEVIAFunctions.IsDate(SkipWebelos))
             {
                 //Arrow is point 0 in Webelos Range
-                if (asdfa.Count() > 0)
+                if (electiveDates.Count() > 0)
                 {
-                    DateTime AOLa = asdfa[0];
+                    DateTime AOLa = electiveDates[0];
                     Changes AOLaChange = new Changes();
                     AOLaChange.Description = "Arrow - " + dateLabels[2];
                     AOLaChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;
@@ -721,9 +717,9 @@ namespace NorvoVik
             }
             else
             {
-                if (asdfa.Count() > 1)
+                if (electiveDates.Count() > 1)
                 {
-                    DateTime AOLa = asdfa[1];
+                    DateTime AOLa = electiveDates[1];
                     Changes AOLaChange = new Changes();
                     AOLaChange.Description = "Arrow - " + dateLabels[2];
                     AOLaChange.TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno;

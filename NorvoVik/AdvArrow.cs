@@ -33,14 +33,14 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem ti = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Xamarin.Forms.Command(goHome)
             };
 
-            this.ToolbarItems.Add(ti);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()
@@ -60,10 +60,10 @@ namespace NorvoVik
 
                     Title = "Arrow Of Light";
 
-                    var NextButton = new Image();
-                    NextButton.Source = "Previous.png";
-                    var TGR = new TapGestureRecognizer();
-                    TGR.Tapped += async (s, e) =>
+                    var prevpage = new Image();
+                    prevpage.Source = "Previous.png";
+                    var prevpageClick = new TapGestureRecognizer();
+                    prevpageClick.Tapped += async (s, e) =>
                     {
                         if (Advancement.CheckPage("AdvWebelos"))
                         {
@@ -75,26 +75,26 @@ namespace NorvoVik
                             await Navigation.PushAsync(new AdvWebelos(_pageData));
                         }
                     };
-                    NextButton.GestureRecognizers.Add(TGR);
+                    prevpage.GestureRecognizers.Add(prevpageClick);
 
-                    NorvoVik.Formats.TMHeaderGrid Header2 = new Formats.TMHeaderGrid();
-                    Header2.Children.Add(Header, 1, 0);
-                    Header2.Children.Add(NextButton, 0, 0);
+                    Formats.TMHeaderGrid headerGrid = new Formats.TMHeaderGrid();
+                    headerGrid.Children.Add(Header, 1, 0);
+                    headerGrid.Children.Add(prevpage, 0, 0);
 
                     var layout = new Formats.TMStackLayout(true, true);
 
 
                     await Task.Run(() =>
                     {
-                        string[] DatesArray = pageData.pageAdvanceLabels.Arrow.Split('\t');
+                        string[] LabelsArray = pageData.pageAdvanceLabels.Arrow.Split('\t');
                         string[] AdvArray = pageData.pageAdv.Arrow.Split('\t');
 
                         var Items = new List<NameDateData>();
 
-                        for (int i = 0; i < DatesArray.Length; i++)
+                        for (int i = 0; i < LabelsArray.Length; i++)
                         {
                             var item = new NameDateData();
-                            item.name = DatesArray[i];
+                            item.name = LabelsArray[i];
                             item.date = TELDEVIAFunctions.RDate(AdvArray[i]);
                             item.id = i;
 
@@ -139,7 +139,7 @@ namespace NorvoVik
 
                     Content = new Formats.TMStackLayout(true, true)
                     {
-                        Children ={LabelName, Header2, layout}
+                        Children ={LabelName, headerGrid, layout}
 
                     };
                 }

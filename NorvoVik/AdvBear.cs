@@ -27,13 +27,13 @@ namespace NorvoVik
         }
         async void LoadToolBar()
         {
-            var addButton = new ToolbarItem
+            var homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            ToolbarItems.Add(addButton);
+            ToolbarItems.Add(homeButton);
         }
         async void goHome()
         {
@@ -46,19 +46,19 @@ namespace NorvoVik
             {
                 using (UserDialogs.Instance.Loading("Loading", null, null, true))
                 {
-                    var Title = new TMHeader(true);
-                    Title.Text = "Bear";
+                    var title = new TMHeader(true);
+                    title.Text = "Bear";
 
                     this.Title = "Bear";
 
                     var Header = new TMHeaderGrid();
-                    var l = new Image
+                    var prevpage = new Image
                     {
                         Source = "Previous.png"
 
                     };
 
-                    var r = new Image
+                    var nextpage = new Image
                     {
                         Source = "Next.png",
                         HorizontalOptions = LayoutOptions.End
@@ -78,7 +78,7 @@ namespace NorvoVik
                             await Navigation.PushAsync(new AdvWolf(_pageData));
                         }
                     };
-                    l.GestureRecognizers.Add(tap);
+                    prevpage.GestureRecognizers.Add(tap);
                     tap = new TapGestureRecognizer();
                     tap.Tapped += async (s, e) => {
                         if (Advancement.CheckPage("AdvWebelos"))
@@ -91,10 +91,10 @@ namespace NorvoVik
                             await Navigation.PushAsync(new AdvWebelos(_pageData));
                         }
                     };
-                    r.GestureRecognizers.Add(tap);
-                    Header.Children.Add(l, 0, 0);
-                    Header.Children.Add(Title, 1, 0);
-                    Header.Children.Add(r, 2, 0);
+                    nextpage.GestureRecognizers.Add(tap);
+                    Header.Children.Add(prevpage, 0, 0);
+                    Header.Children.Add(title, 1, 0);
+                    Header.Children.Add(nextpage, 2, 0);
 
                     var layout = new TMStackLayout(true, true);
                     await Task.Run(() =>
@@ -149,12 +149,12 @@ namespace NorvoVik
 
                     };
 
-                    var StackLayout = new TMStackLayout(true, true);
-                    StackLayout.Children.Add(Name);
-                    StackLayout.Children.Add(Header);
-                    StackLayout.Children.Add(layout);
+                    var stack = new TMStackLayout(true, true);
+                    stack.Children.Add(Name);
+                    stack.Children.Add(Header);
+                    stack.Children.Add(layout);
 
-                    Content = StackLayout;
+                    Content = stack;
                 }
             }
             catch (Exception ex)

@@ -27,13 +27,13 @@ namespace NorvoVik
         }
         async void LoadToolBar()
         {
-            var addButton = new ToolbarItem
+            var homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            ToolbarItems.Add(addButton);
+            ToolbarItems.Add(homeButton);
         }
         async void goHome()
         {
@@ -46,14 +46,14 @@ namespace NorvoVik
             {
                 using (UserDialogs.Instance.Loading("Loading", null, null, true))
                 {
-                    var Title = new TMHeader(true);
-                    Title.Text = "Lion";
+                    var title = new TMHeader(true);
+                    title.Text = "Lion";
 
                     this.Title = "Lion";
 
                     var Header = new TMHeaderGrid();
 
-                    var r = new Image
+                    var nextpage = new Image
                     {
                         Source = "Next.png",
                         HorizontalOptions = LayoutOptions.End
@@ -72,9 +72,9 @@ namespace NorvoVik
                             await Navigation.PushAsync(new AdvBobcat(_pageData));
                         }
                     };
-                    r.GestureRecognizers.Add(tap);
-                    Header.Children.Add(Title, 1, 0);
-                    Header.Children.Add(r, 2, 0);
+                    nextpage.GestureRecognizers.Add(tap);
+                    Header.Children.Add(title, 1, 0);
+                    Header.Children.Add(nextpage, 2, 0);
 
                     var layout = new TMStackLayout(true, true);
                     await Task.Run(() =>
@@ -129,12 +129,12 @@ namespace NorvoVik
 
                     };
 
-                    var StackLayout = new TMStackLayout(true, true);
-                    StackLayout.Children.Add(Name);
-                    StackLayout.Children.Add(Header);
-                    StackLayout.Children.Add(layout);
+                    var stack = new TMStackLayout(true, true);
+                    stack.Children.Add(Name);
+                    stack.Children.Add(Header);
+                    stack.Children.Add(layout);
 
-                    Content = StackLayout;
+                    Content = stack;
                 }
             }
             catch (Exception ex)

@@ -30,13 +30,13 @@ namespace NorvoVik
         /// </summary>
         private async void LoadToolBar()
         {
-            var SaveToolBar = new ToolbarItem
+            var homeButton = new ToolbarItem
                 {
                     Icon = "home.png",
                     Name = "Home",
                     Command = new Command(goHome)
                 };
-            ToolbarItems.Add(SaveToolBar);
+            ToolbarItems.Add(homeButton);
         }
         private async void goHome()
         {
@@ -61,9 +61,8 @@ namespace NorvoVik
 
                     await Task.Run(() =>
                 {
-                    List<string> months = TELDEVIAFunctions.GetNovaCompleteDates(_pageData.pageAdv);
-                    List<string> labels = new List<string>();
-                    labels = _pageData.pageAdvanceLabels.Nova.Split('\t').ToList();
+                    List<string> dates = TELDEVIAFunctions.GetNovaCompleteDates(_pageData.pageAdv);
+                    List<string> labels = _pageData.pageAdvanceLabels.Nova.Split('\t').ToList();
 
                     List<NameDateData> list = new List<NameDateData>();
                     for (int i = 0; i < labels.Count; i++)
@@ -72,15 +71,15 @@ namespace NorvoVik
                         {
                             NameDateData data = new NameDateData();
                             data.name = labels[i];
-                            data.date = months[i];
+                            data.date = dates[i];
                             data.id = i;
                             list.Add(data);
 
-                            var y = TELDEVIAFunctions.CheckChanges(new Changes() { TELDEVIARecno = pageData.pageAdv.TELDEVIARecno, Item = "Nova" + i.ToString(), ItemNumber = "all" });
-                            if (y != null)
+                            var change = TELDEVIAFunctions.CheckChanges(new Changes() { TELDEVIARecno = pageData.pageAdv.TELDEVIARecno, Item = "Nova" + i.ToString(), ItemNumber = "all" });
+                            if (change != null)
                             {
                                 data.color = Changes.ColorNotUploaded;
-                                if (y.Uploaded)
+                                if (change.Uploaded)
                                     data.color = Changes.ColorUploaded;
                             }
                         }

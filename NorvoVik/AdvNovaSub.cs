@@ -35,13 +35,13 @@ namespace NorvoVik
         /// </summary>
         private async void LoadToolBar()
         {
-            var SaveToolBar = new ToolbarItem
+            var homeButton = new ToolbarItem
                 {
                     Icon = "home.png",
                     Name = "Home",
                     Command = new Command(goHome)
                 };
-            ToolbarItems.Add(SaveToolBar);
+            ToolbarItems.Add(homeButton);
         }
         private async void goHome()
         {
@@ -68,10 +68,8 @@ namespace NorvoVik
                     {
                         try
                         {
-                            object objA = _pageData.pageAdv;
-                            List<string> objAds = objA.GetType().GetTypeInfo().GetDeclaredProperty(_nova).GetValue(objA).ToString().Split('\t').ToList();
-                            object objAL = _pageData.pageAdvanceLabels;
-                            List<string> labels = objAL.GetType().GetTypeInfo().GetDeclaredProperty(_nova).GetValue(objAL).ToString().Split('\t').ToList();
+                            List<string> dates = _pageData.pageAdv.GetType().GetTypeInfo().GetDeclaredProperty(_nova).GetValue(_pageData.pageAdv).ToString().Split('\t').ToList();
+                            List<string> labels = _pageData.pageAdvanceLabels.GetType().GetTypeInfo().GetDeclaredProperty(_nova).GetValue(_pageData.pageAdvanceLabels).ToString().Split('\t').ToList();
                             List<NameDateData> list = new List<NameDateData>();
                             for (int i = 0; i < labels.Count; i++)
                             {
@@ -81,16 +79,16 @@ namespace NorvoVik
                                     data.name = labels[i];
                                     if (data.name[data.name.Length-1] != ' ')
                                     { 
-                                        data.date = TELDEVIAFunctions.RDate(objAds[i]);
+                                        data.date = TELDEVIAFunctions.RDate(dates[i]);
                                     }
                                     data.id = i;
-                                    var x = TELDEVIAFunctions.CheckChanges(new Changes() { TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = _nova, ItemNumber = data.id.ToString() });
-                                    if (x != null)
+                                    var change = TELDEVIAFunctions.CheckChanges(new Changes() { TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = _nova, ItemNumber = data.id.ToString() });
+                                    if (change != null)
                                     {
                                         data.color = Changes.ColorNotUploaded;
-                                        if (x.Uploaded)
+                                        if (change.Uploaded)
                                             data.color = Changes.ColorUploaded;
-                                        data.date = x.Value;
+                                        data.date = change.Value;
                                     }
                                     list.Add(data);
                                 }
@@ -142,10 +140,10 @@ namespace NorvoVik
                 change.ItemNumber = data.id.ToString();
                 change.Value = data.date;
                 change.ScoutName = _pageData.pageScout.Name;
-                string x = TELDEVIAFunctions.CheckRecordNumber(change.TELDEVIARecno);
-                if (x != "")
+                string result = TELDEVIAFunctions.CheckRecordNumber(change.TELDEVIARecno);
+                if (result != "")
                 {
-                    await DisplayAlert("Important", x, "OK");
+                    await DisplayAlert("Important", result, "OK");
                 }
                 else
                 {

@@ -14,13 +14,13 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem item1 = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            this.ToolbarItems.Add(item1);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()

@@ -31,13 +31,13 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem item1 = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            this.ToolbarItems.Add(item1);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()
@@ -173,10 +173,10 @@ namespace NorvoVik
                     ScoutName = _pageData.pageScout.Name
                 };
 
-                string chkr = TELDEVIAFunctions.CheckRecordNumber(change.TELDEVIARecno);
-                if (chkr != "")
+                string result = TELDEVIAFunctions.CheckRecordNumber(change.TELDEVIARecno);
+                if (result != "")
                 {
-                    await DisplayAlert("Important", chkr, "OK");
+                    await DisplayAlert("Important", result, "OK");
                 }
                 else
                 {

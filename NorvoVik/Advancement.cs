@@ -41,14 +41,14 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem ti = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Xamarin.Forms.Command(goHome)
             };
 
-            this.ToolbarItems.Add(ti);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()

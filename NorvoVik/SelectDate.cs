@@ -41,9 +41,7 @@ namespace NorvoVik
 
         void datePicker_DateSelected(object sender, DateChangedEventArgs e)
         {
-            ISQLite isql = DependencyService.Get<ISQLite>();
-            SQLite.SQLiteConnection conn = isql.GetConnection();
-            conn.CreateTable<Models.Changes>();
+            DependencyService.Get<ISQLite>().GetConnection().CreateTable<Models.Changes>();
 
             Models.Changes change = new Models.Changes();
             change.TELDEVIARecno = _TELDEVIARecno;

@@ -54,17 +54,17 @@ namespace NorvoVik
              datepicker.Format = "MM/dd/yy";
 
 
-            var button1 = new Button();
-            button1.Clicked += delegate 
+            var buttonOK = new Button();
+            buttonOK.Clicked += delegate 
             { 
                 change.Value= datepicker.Date.ToString("MM/dd/yy");
                DateChanged(change);
             };
-            button1.Text = "OK";
+            buttonOK.Text = "OK";
 
             StackMain.Children.Add(labeltitle);
             StackMain.Children.Add(datepicker);
-            StackMain.Children.Add(button1);
+            StackMain.Children.Add(buttonOK);
             StackMain.Children.Add(button);
 
             // Set the 'Content' property of the ContentPage to be the StackLayout.
