@@ -74,8 +74,8 @@ namespace NorvoVik
 
 
             // Click row
-            TapGestureRecognizer Scout_tapped = new TapGestureRecognizer();
-            Scout_tapped.Tapped += async (s, e) =>
+            TapGestureRecognizer imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 if (await CheckSettings())
                 {
@@ -86,12 +86,12 @@ namespace NorvoVik
 
                 }
             };
-            Scout.GestureRecognizers.Add(Scout_tapped);
+            Scout.GestureRecognizers.Add(imageTapped);
 
 
             // Click row
-            Scout_tapped = new TapGestureRecognizer();
-            Scout_tapped.Tapped += async (s, e) =>
+            imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 if (await CheckSettings())
                 {
@@ -101,12 +101,12 @@ namespace NorvoVik
                     }
                 }
             };
-            Misc.GestureRecognizers.Add(Scout_tapped);
+            Misc.GestureRecognizers.Add(imageTapped);
 
 
             // Click row
-            Scout_tapped = new TapGestureRecognizer();
-            Scout_tapped.Tapped += async (s, e) =>
+            imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 if (await CheckSettings())
                 {
@@ -117,11 +117,11 @@ namespace NorvoVik
 
                 }
             };
-            Activity.GestureRecognizers.Add(Scout_tapped);
+            Activity.GestureRecognizers.Add(imageTapped);
 
             // Click row
-            Scout_tapped = new TapGestureRecognizer();
-            Scout_tapped.Tapped += async (s, e) =>
+            imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                  if (await CheckSettings())
                  {
@@ -131,7 +131,7 @@ namespace NorvoVik
                      }
                  }
             };
-            Adult.GestureRecognizers.Add(Scout_tapped);
+            Adult.GestureRecognizers.Add(imageTapped);
             
             Content = templateGrid;
 
@@ -163,8 +163,7 @@ namespace NorvoVik
         private async Task<bool> CheckSettings()
         {
             // Check whether the settings table is empty
-            ISQLite obj = DependencyService.Get<ISQLite>();
-            obj.GetConnection().CreateTable<Models.Settings>();
+            DependencyService.Get<ISQLite>().GetConnection().CreateTable<Models.Settings>();
             if (App.Database.GetSettings().Count() == 0)
             {
                 if (await DisplayAlert("Web Settings Error", "Please enter your PackMaster Web Settings.", "OK", "Cancel"))

@@ -78,8 +78,8 @@ namespace NorvoVik
 
 
             // Click row
-            TapGestureRecognizer scoutpersonal_tapped = new TapGestureRecognizer();
-            scoutpersonal_tapped.Tapped += async (s, e) =>
+            TapGestureRecognizer imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if ((permissions.ScoutPersonal.ToUpper() == "NONE") && (permissions.ScoutContactInfo == false))
@@ -91,12 +91,12 @@ namespace NorvoVik
                     Navigation.PushAsync(new ScoutPersonal(scout));
                 }
             };
-            ScoutPersonal.GestureRecognizers.Add(scoutpersonal_tapped);
+            ScoutPersonal.GestureRecognizers.Add(imageTapped);
 
 
             // Click row
-            scoutpersonal_tapped = new TapGestureRecognizer();
-            scoutpersonal_tapped.Tapped += async (s, e) =>
+            imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if ((permissions.ScoutMedical == false) || (permissions.ScoutPersonal.ToUpper() == "NONE"))
@@ -107,12 +107,12 @@ namespace NorvoVik
                 // Open the ScoutMedical page
                 Navigation.PushAsync(new ScoutMedical(scout));
             };
-            ScoutMedical.GestureRecognizers.Add(scoutpersonal_tapped);
+            ScoutMedical.GestureRecognizers.Add(imageTapped);
 
 
             // Click row
-            scoutpersonal_tapped = new TapGestureRecognizer();
-            scoutpersonal_tapped.Tapped += async (s, e) =>
+            imageTapped = new TapGestureRecognizer();
+            imageTapped.Tapped += async (s, e) =>
             {
                 Permissions permissions = await TELDEVIAFunctions.GetPermissions();
                 if (permissions.Advancement.ToUpper() == "NONE")
@@ -125,7 +125,7 @@ namespace NorvoVik
                     Navigation.PushAsync(new Advancement(scout));
                 }
             };
-            Advancement.GestureRecognizers.Add(scoutpersonal_tapped);
+            Advancement.GestureRecognizers.Add(imageTapped);
 
             TMLabel TitleText = new TMLabel(true);
             TitleText.FontAttributes = FontAttributes.Bold;

@@ -47,9 +47,9 @@ namespace NorvoVik
             var stackMain = new Formats.TMStackLayout(false, true);
             stackMain.Children.Add(header);
 
-            Formats.TMLabel TMlabel1 = new Formats.TMLabel(true);
-            TMlabel1.Text = "Server:";
-            stackMain.Children.Add(TMlabel1);
+            Formats.TMLabel serverLabel = new Formats.TMLabel(true);
+            serverLabel.Text = "Server:";
+            stackMain.Children.Add(serverLabel);
             PickerServer = new Formats.TMPicker();
             PickerServer.Title = "Server";
 
@@ -59,21 +59,21 @@ namespace NorvoVik
 
             stackMain.Children.Add(PickerServer);
             PickerServer.SelectedIndexChanged += PickerServer_SelectedIndexChanged;
-            Formats.TMLabel TMlabel2 = new Formats.TMLabel(true);
-            TMlabel2.Text = "Customer#:";
-            stackMain.Children.Add(TMlabel2);
+            Formats.TMLabel customerLabel = new Formats.TMLabel(true);
+            customerLabel.Text = "Customer#:";
+            stackMain.Children.Add(customerLabel);
             EntryCustomer = new Formats.TMEntry();
             stackMain.Children.Add(EntryCustomer);
 
-            Formats.TMLabel TMlabel3 = new Formats.TMLabel(true);
-            TMlabel3.Text = "UserID:";
-            stackMain.Children.Add(TMlabel3);
+            Formats.TMLabel useridLabel = new Formats.TMLabel(true);
+            useridLabel.Text = "UserID:";
+            stackMain.Children.Add(useridLabel);
             EntryUserID = new Formats.TMEntry();
             stackMain.Children.Add(EntryUserID);
 
-            Formats.TMLabel TMlabel4 = new Formats.TMLabel(true);
-            TMlabel4.Text = "Password:";
-            stackMain.Children.Add(TMlabel4);
+            Formats.TMLabel passwordLabel = new Formats.TMLabel(true);
+            passwordLabel.Text = "Password:";
+            stackMain.Children.Add(passwordLabel);
             EntryPassword = new Formats.TMEntry();
             EntryPassword.IsPassword = true;
             stackMain.Children.Add(EntryPassword);
@@ -84,8 +84,7 @@ namespace NorvoVik
 
             //FILL ENTRIES
             DependencyService.Get<ISQLite>().GetConnection();
-            IEnumerable<Models.Settings> TMtbl = App.Database.GetSettings();
-            listSettings = TMtbl.ToList();
+            listSettings = App.Database.GetSettings().ToList();
             if (listSettings.Count() > 0)
             {
 
@@ -213,11 +212,11 @@ namespace NorvoVik
 
         async void CheckUnsycnedChanges()
         {
-            List<Models.Changes> Mtbl = App.Database.GetChanges().ToList<Models.Changes>();
+            List<Models.Changes> changes = App.Database.GetChanges().ToList<Models.Changes>();
             bool saveData = false;
-            for (int x = 0; x < Mtbl.Count; x++)
+            for (int x = 0; x < changes.Count; x++)
             {
-                if (Mtbl[x].Uploaded == false)
+                if (changes[x].Uploaded == false)
                 {
                     saveData = true;
                     break;

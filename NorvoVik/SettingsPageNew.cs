@@ -102,8 +102,7 @@ namespace NorvoVik
       RequirePin.Clicked += RequirePin_Clicked;
 
       DependencyService.Get<ISQLite>().GetConnection();
-      IEnumerable<Settings> myQuery = App.Database.GetSettings();
-      listSettings = myQuery.ToList();
+      listSettings = App.Database.GetSettings().ToList();
       if (listSettings.Count() > 0)
       {
 		Customer = listSettings[0].CustomerNumber;
@@ -149,7 +148,6 @@ namespace NorvoVik
           rawresp = tr.ReadToEnd();
         }
 
-        var loadValues = new JsonTextReader(new StringReader(rawresp));
         var deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
         foreach (TextValue b in deserializedvalues)
         {
@@ -190,7 +188,6 @@ namespace NorvoVik
             await DisplayAlert("Download error", ex.Message, "OK");
             return;
           }
-          var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
           if (deserializedvalues.Count == 1)
           {
@@ -236,7 +233,6 @@ namespace NorvoVik
             await DisplayAlert("Download error", ex.Message, "OK");
             return;
           }
-          var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
           if (deserializedvalues.Count == 1)
           {
@@ -280,7 +276,6 @@ namespace NorvoVik
             await DisplayAlert("Download error", ex.Message, "OK");
             return;
           }
-          var loadValues = new JsonTextReader(new StringReader(rawresp));
           List<TextValue> deserializedvalues = JsonConvert.DeserializeObject<List<TextValue>>(rawresp);
           deserializedvalues = deserializedvalues.Distinct().ToList();
           if (deserializedvalues.Count == 1)

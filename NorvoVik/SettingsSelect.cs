@@ -91,8 +91,7 @@ namespace NorvoVik
 
 		async Task<bool> CheckSettings()
 		{
-			ISQLite cn = DependencyService.Get<ISQLite>();
-			cn.GetConnection().CreateTable<Settings>();
+			DependencyService.Get<ISQLite>().GetConnection().CreateTable<Settings>();
 
 			if (App.Database.GetSettings().Count() == 0)
 			{
@@ -123,12 +122,10 @@ namespace NorvoVik
 		private async void SettingsOld_Clicked(object sender, EventArgs e)
 		{
 
-			ISQLite cn = DependencyService.Get<ISQLite>();
-			cn.GetConnection();
-			var s = App.Database.GetSettings();
-			var ch = App.Database.GetChanges();
-			List<Settings> settings = s.ToList();
-			if (settings.Count() > 0 && settings[0].Server.ToLower() == "tmweb" && ch.Count() > 0)
+			DependencyService.Get<ISQLite>().GetConnection();
+			List<Settings> settings = App.Database.GetSettings().ToList();
+			var changes = App.Database.GetChanges();
+			if (settings.Count() > 0 && settings[0].Server.ToLower() == "tmweb" && changes.Count() > 0)
 			{
 				await DisplayAlert("Unsynced Changes", "You still have changes that have either not been synced or approved.  Please click the sync icon in your tool bar, then click View Changes and Clear All Changes before switching sites.", "OK");
 				return;
@@ -141,12 +138,10 @@ namespace NorvoVik
 		private async void SettingsNew_Clicked(object sender, EventArgs e)
 		{
 
-			ISQLite cn = DependencyService.Get<ISQLite>();
-			cn.GetConnection();
-			var s = App.Database.GetSettings();
-			var ch = App.Database.GetChanges();
-			List<Settings> settings = s.ToList();
-			if (settings.Count() > 0 && settings[0].Server.ToLower() != "tmweb" && ch.Count() > 0)
+			DependencyService.Get<ISQLite>().GetConnection();
+			List<Settings> settings = App.Database.GetSettings().ToList();
+			var changes = App.Database.GetChanges();
+			if (settings.Count() > 0 && settings[0].Server.ToLower() != "tmweb" && changes.Count() > 0)
 			{
 				await DisplayAlert("Unsynced Changes", "You still have changes that have either not been synced or approved.  Please click the sync icon in your tool bar, then click View Changes and Clear All Changes before switching sites.", "OK");
 				return;

@@ -31,13 +31,13 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            var closeButton = new ToolbarItem
+            var homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome),
             };
-            ToolbarItems.Add(closeButton);
+            ToolbarItems.Add(homeButton);
         }
 
 
@@ -164,8 +164,7 @@ namespace NorvoVik
                 DisplayAlert("New Features Added", "New features have been added.  Please have your administrator complete the following steps from the main PackMaster program.  1: Update PackMaster to the lastest version.  2: Go to File>PackMaster Web and click the sync button.", "OK");
                 return;
             }
-            bool card = TELDEVIAFunctions.CheckDatabaseversion(permission);
-            if (card == false)  //Version Issue
+            if (TELDEVIAFunctions.CheckDatabaseversion(permission) == false)  //Version Issue
             {
                 DisplayAlert("New Features Added", "Please make sure you have the lastest update for PM Mobile and sync your data to get the latest database changes.", "OK");
                 return;
@@ -210,7 +209,6 @@ namespace NorvoVik
                 {
                     var jsonstring = textReader.ReadToEnd();
 
-                    JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
                     Models.Permissions permissions = JsonConvert.DeserializeObject<Models.Permissions>(jsonstring);
                     Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(permissions.Message);
                     if (message.Title != "")
@@ -413,16 +411,14 @@ namespace NorvoVik
                 DateTime time = DateTime.Now;
                 long ticks = time.Ticks;
                 webstring = webstringBase + "GetActivityData" + "/" + TELDEVIAFunctions.EncodeString(Server) + "/" + TELDEVIAFunctions.EncodeString(CustomerNumber) + "/" + TELDEVIAFunctions.EncodeString(UserID) + "/" + TELDEVIAFunctions.EncodeString(Password) + "?" + ticks.ToString();
-                var db = DependencyService.Get<ISQLite>().GetConnection();
                 using (var textReader = new StreamReader(await webstring.GetStreamAsync(), true))
                 {
                     var jsonstring = textReader.ReadToEnd();
 
-                    JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
                     Models.ActivityData activitydata = JsonConvert.DeserializeObject<Models.ActivityData>(jsonstring);
-                    var db1 = DependencyService.Get<ISQLite>().GetConnection();
-                    db1.DropTable<Models.Activity>();
-                    db1.CreateTable<Models.Activity>();
+                    var db = DependencyService.Get<ISQLite>().GetConnection();
+                    db.DropTable<Models.Activity>();
+                    db.CreateTable<Models.Activity>();
                     for (int i = 0; i < activitydata.Activity.Count; i++)
                     {
                         App.Database.SaveItem(activitydata.Activity[i]);
@@ -481,8 +477,7 @@ namespace NorvoVik
                     jsonstring = Unzip(deserializeJson);
 
                 }
-                var db1 = DependencyService.Get<ISQLite>().GetConnection();
-                JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
+                var db = DependencyService.Get<ISQLite>().GetConnection();
                 Models.WebData d = JsonConvert.DeserializeObject<Models.WebData>(jsonstring);
                 Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(d.Message);
                 if (message.Title != "")
@@ -492,8 +487,8 @@ namespace NorvoVik
                 }
 
                 int membersCount = d.members.Count;
-                db1.DropTable<Models.Members>();
-                db1.CreateTable<Models.Members>();
+                db.DropTable<Models.Members>();
+                db.CreateTable<Models.Members>();
                 for (int i = 0; i < membersCount; i++)
                     App.Database.SaveItem(d.members[i]);
             }
@@ -515,8 +510,7 @@ namespace NorvoVik
                     jsonstring = Unzip(deserializeJson);
 
                 }
-                var db1 = DependencyService.Get<ISQLite>().GetConnection();
-                JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
+                var db = DependencyService.Get<ISQLite>().GetConnection();
                 Models.WebData d = JsonConvert.DeserializeObject<Models.WebData>(jsonstring);
                 Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(d.Message);
                 if (message.Title != "")
@@ -526,8 +520,8 @@ namespace NorvoVik
                 }
 
                 int memberCount = d.adultList.Count;
-                db1.DropTable<Models.Adult>();
-                db1.CreateTable<Models.Adult>();
+                db.DropTable<Models.Adult>();
+                db.CreateTable<Models.Adult>();
                 for (int i = 0; i < memberCount; i++)
                     App.Database.SaveItem(d.adultList[i]);
             }
@@ -549,8 +543,7 @@ namespace NorvoVik
                     jsonstring = Unzip(deserializeJson);
 
                 }
-                var db1 = DependencyService.Get<ISQLite>().GetConnection();
-                JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
+                var db = DependencyService.Get<ISQLite>().GetConnection();
                 Models.WebData d = JsonConvert.DeserializeObject<Models.WebData>(jsonstring);
                 Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(d.Message);
                 if (message.Title != "")
@@ -559,8 +552,8 @@ namespace NorvoVik
                     return false;
                 }
                 int memberCount = d.scoutList.Count;
-                db1.DropTable<Models.Scout>();
-                db1.CreateTable<Models.Scout>();
+                db.DropTable<Models.Scout>();
+                db.CreateTable<Models.Scout>();
                 for (int i = 0; i < memberCount; i++)
                     App.Database.SaveItem(d.scoutList[i]);
             }
@@ -584,8 +577,7 @@ namespace NorvoVik
                     jsonstring = Unzip(deserializeJson);
 
                 }
-                var db1 = DependencyService.Get<ISQLite>().GetConnection();
-                JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
+                var db = DependencyService.Get<ISQLite>().GetConnection();
                 Models.WebData d = JsonConvert.DeserializeObject<Models.WebData>(jsonstring);
                 Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(d.Message);
                 if (message.Title != "")
@@ -594,8 +586,8 @@ namespace NorvoVik
                     return false;
                 }
 
-                db1.DropTable<Models.MiscLabels>();
-                db1.CreateTable<Models.MiscLabels>();
+                db.DropTable<Models.MiscLabels>();
+                db.CreateTable<Models.MiscLabels>();
                 App.Database.SaveItem(d.MiscLabels);
             }
             return true;
@@ -647,10 +639,10 @@ namespace NorvoVik
                 DisplayAlert("Error", "Could Not Download Nova Data", "OK");
             }
 
-            var db1 = DependencyService.Get<ISQLite>().GetConnection();
+            var db = DependencyService.Get<ISQLite>().GetConnection();
             int Advcount = AdvList.Count;
-            db1.DropTable<Models.Adv>();
-            db1.CreateTable<Models.Adv>();
+            db.DropTable<Models.Adv>();
+            db.CreateTable<Models.Adv>();
             for (int i = 0; i < Advcount; i++)
             {
                 App.Database.SaveItem(AdvList[i]);
@@ -678,7 +670,6 @@ namespace NorvoVik
                         var deserializeJson = JsonConvert.DeserializeObject<byte[]>(jsonstring);
                         jsonstring = Unzip(deserializeJson);
                     }
-                    JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
                     Models.WebData d = JsonConvert.DeserializeObject<Models.WebData>(jsonstring);
                     Models.AlertMessage message = TELDEVIAFunctions.CheckServerMessage(d.Message);
                     if (message.Title != "")
@@ -1001,7 +992,6 @@ namespace NorvoVik
                         var deserializeJson = JsonConvert.DeserializeObject<byte[]>(jsonstring);
                         jsonstring = Unzip(deserializeJson);
                     }
-                    JsonTextReader reader = new JsonTextReader(new StringReader(jsonstring));
                     Models.AdvLabels advLabels = JsonConvert.DeserializeObject<Models.AdvLabels>(jsonstring);
                     db.DropTable<Models.AdvLabels>();
                     db.CreateTable<Models.AdvLabels>();
@@ -1121,15 +1111,15 @@ namespace NorvoVik
             {
                 string[] arrTiger = (String.IsNullOrEmpty(advancement.Tiger) ? "" : advancement.Tiger).Split("\t".ToCharArray());
 
-                for (int i1 = 0; i1 < arrTiger.Length; i1++)
+                for (int i = 0; i < arrTiger.Length; i++)
                 {
-                    if (arrTiger[i1] != "")
+                    if (arrTiger[i] != "")
                     {
                         Models.Changes updatedAdv = TELDEVIAFunctions.CheckChanges(new Models.Changes()
                         {
                             TELDEVIARecno = advancement.TELDEVIARecno,
                             Item = "Tiger",
-                            ItemNumber = i1.ToString(),
+                            ItemNumber = i.ToString(),
                         }, changeslist);
                         if (updatedAdv != null)
                             App.Database.DeleteChange(updatedAdv.ID);
@@ -1140,15 +1130,15 @@ namespace NorvoVik
             {
                 string[] arrWolf = (String.IsNullOrEmpty(advancement.Wolf) ? "" : advancement.Wolf).Split("\t".ToCharArray());
 
-                for (int i2 = 0; i2 < arrWolf.Length; i2++)
+                for (int i = 0; i < arrWolf.Length; i++)
                 {
-                    if (arrWolf[i2] != "")
+                    if (arrWolf[i] != "")
                     {
                         Models.Changes updatedAdv = TELDEVIAFunctions.CheckChanges(new Models.Changes()
                         {
                             TELDEVIARecno = advancement.TELDEVIARecno,
                             Item = "Wolf",
-                            ItemNumber = i2.ToString(),
+                            ItemNumber = i.ToString(),
                         }, changeslist);
                         if (updatedAdv != null)
                             App.Database.DeleteChange(updatedAdv.ID);
@@ -1159,15 +1149,15 @@ namespace NorvoVik
             {
                 string[] arrBear = (String.IsNullOrEmpty(advancement.Bear) ? "" : advancement.Bear).Split("\t".ToCharArray());
 
-                for (int i3 = 0; i3 < arrBear.Length; i3++)
+                for (int i = 0; i < arrBear.Length; i++)
                 {
-                    if (arrBear[i3] != "")
+                    if (arrBear[i] != "")
                     {
                         Models.Changes updatedAdv = TELDEVIAFunctions.CheckChanges(new Models.Changes()
                         {
                             TELDEVIARecno = advancement.TELDEVIARecno,
                             Item = "Bear",
-                            ItemNumber = i3.ToString(),
+                            ItemNumber = i.ToString(),
                         }, changeslist);
                         if (updatedAdv != null)
                             App.Database.DeleteChange(updatedAdv.ID);
@@ -1178,15 +1168,15 @@ namespace NorvoVik
             {
                 string[] arrWebelos = (String.IsNullOrEmpty(advancement.Webelos) ? "" : advancement.Webelos).Split("\t".ToCharArray());
 
-                for (int i4 = 0; i4 < arrWebelos.Length; i4++)
+                for (int i = 0; i < arrWebelos.Length; i++)
                 {
-                    if (arrWebelos[i4] != "")
+                    if (arrWebelos[i] != "")
                     {
                         Models.Changes updatedAdv = TELDEVIAFunctions.CheckChanges(new Models.Changes()
                         {
                             TELDEVIARecno = advancement.TELDEVIARecno,
                             Item = "Webelos",
-                            ItemNumber = i4.ToString(),
+                            ItemNumber = i.ToString(),
                         }, changeslist);
                         if (updatedAdv != null)
                             App.Database.DeleteChange(updatedAdv.ID);
@@ -1197,15 +1187,15 @@ namespace NorvoVik
             {
                 string[] arrArrow = (String.IsNullOrEmpty(advancement.Arrow) ? "" : advancement.Arrow).Split("\t".ToCharArray());
 
-                for (int i4 = 0; i4 < arrArrow.Length; i4++)
+                for (int i = 0; i < arrArrow.Length; i++)
                 {
-                    if (arrArrow[i4] != "")
+                    if (arrArrow[i] != "")
                     {
                         Models.Changes updatedAdv = TELDEVIAFunctions.CheckChanges(new Models.Changes()
                         {
                             TELDEVIARecno = advancement.TELDEVIARecno,
                             Item = "Arrow",
-                            ItemNumber = i4.ToString(),
+                            ItemNumber = i.ToString(),
                         }, changeslist);
                         if (updatedAdv != null)
                             App.Database.DeleteChange(updatedAdv.ID);
@@ -1215,11 +1205,10 @@ namespace NorvoVik
             if (advlabelscore.Count > 0)
             {
                 List<string> dlabels = advlabelscore.Distinct().ToList();
-                object obj = advancement;
 
                 for (int i = 0; i < dlabels.Count; i++)
                 {
-                    object val = obj.GetType().GetTypeInfo().GetDeclaredProperty(dlabels[i]).GetValue(obj);
+                    object val = advancement.GetType().GetTypeInfo().GetDeclaredProperty(dlabels[i]).GetValue(advancement);
                     if (val != null)
                     {
                         string[] arr = (String.IsNullOrEmpty(val.ToString()) ? "" : val.ToString()).Split("\t".ToCharArray());
@@ -1248,11 +1237,10 @@ namespace NorvoVik
             if (advlabelnova.Count > 0)
             {
                 List<string> dlabels = advlabelnova.Distinct().ToList();
-                object obj = advancement;
 
                 for (int i = 0; i < dlabels.Count; i++)
                 {
-                    object val = obj.GetType().GetTypeInfo().GetDeclaredProperty(dlabels[i]).GetValue(obj);
+                    object val = advancement.GetType().GetTypeInfo().GetDeclaredProperty(dlabels[i]).GetValue(advancement);
                     if (val != null)
                     {
                         string[] arr = (String.IsNullOrEmpty(val.ToString()) ? "" : val.ToString()).Split("\t".ToCharArray());
