@@ -29,10 +29,10 @@ namespace NorvoVik
             _activity = activity;
 
             var stacklayout = new StackLayout();
-            var TMH = new TMHeader(false);
-            TMH.Text = "Activity";
+            var header = new TMHeader(false);
+            header.Text = "Activity";
             Title = "Activity";
-            stacklayout.Children.Add(TMH);
+            stacklayout.Children.Add(header);
 
             var labelType = new Label();
             labelType.Text = "Activity Type:";
@@ -134,9 +134,9 @@ namespace NorvoVik
             blanklabel.Text = " ";
             stacklayout.Children.Add(blanklabel);
 
-            var blanklabel23 = new Label();
-            blanklabel23.Text = " ";
-            stacklayout.Children.Add(blanklabel23);
+            var blanklabel2 = new Label();
+            blanklabel2.Text = " ";
+            stacklayout.Children.Add(blanklabel2);
 
             var SV = new ScrollView();
             SV.Content = stacklayout;
@@ -147,7 +147,7 @@ namespace NorvoVik
             int Ccount;
             if (_activity == null) 
             {
-                TMH.Text = "New Activity";
+                header.Text = "New Activity";
                 _activity = new Activity();
                 _activity.TSIRecno = "-1";
 
@@ -269,10 +269,10 @@ namespace NorvoVik
         private void LoadActivityTypes()
         {
             ActivityLabels = new List<ActivityLabel>();
-            MiscLabels m = App.Database.GetMiscLabels();
+            MiscLabels miscLabels = App.Database.GetMiscLabels();
 
-            List<string> types = m.ActivityTypes.Split('\t').ToList<string>();
-            List<string> labels = m.ActivityAmountLabels.Split('\t').ToList<string>();
+            List<string> types = miscLabels.ActivityTypes.Split('\t').ToList<string>();
+            List<string> labels = miscLabels.ActivityAmountLabels.Split('\t').ToList<string>();
 
             for (int i = 0; i < types.Count; i++)
             {
@@ -294,13 +294,13 @@ namespace NorvoVik
 
         private void LoadActivityLevels()
         {
-            string der = App.Database.GetMiscLabels().DenNames;
-            List<string> LevelList = der.Split('\t').ToList<string>();
+            string denNames = App.Database.GetMiscLabels().DenNames;
+            List<string> LevelList = denNames.Split('\t').ToList<string>();
 
             PickerLevel.Items.Add("Pack");
 
-            Permissions P = TELDEVIAFunctions.GetPermissions().Result;
-            string[] perms = P.ScoutList.Split(',')[0].Split('\t');
+            Permissions permissions = TELDEVIAFunctions.GetPermissions().Result;
+            string[] perms = permissions.ScoutList.Split(',')[0].Split('\t');
             string DenName = "";
             if (perms[0] == "den") DenName = LevelList[Convert.ToInt32(perms[1]) - 1];
 
@@ -333,15 +333,15 @@ namespace NorvoVik
 
             if (TELDEVIAFunctions.IsNumeric(this.EntryAmount.Text))
             {
-                double test = Convert.ToDouble(this.EntryAmount.Text);
-                if (test <= 9999.9)
+                double number = Convert.ToDouble(this.EntryAmount.Text);
+                if (number <= 9999.9)
                 {
                     if (EntryAmount.Text.Contains("."))
                     {
                         if (this.EntryAmount.Text.IndexOf(".") == this.EntryAmount.Text.Length - 1)
                             this.EntryAmount.Text = TELDEVIAFunctions.Left(this.EntryAmount.Text, 4);
                         else
-                            this.EntryAmount.Text = test.ToString("####.#");
+                            this.EntryAmount.Text = number.ToString("####.#");
                     }
                 }
                 else

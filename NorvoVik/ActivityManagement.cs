@@ -42,8 +42,7 @@ namespace NorvoVik
 
         void picker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            string x = picker.Items[picker.SelectedIndex];
-            _Level = x;
+            _Level = picker.Items[picker.SelectedIndex];
             LoadList();
         }
 
@@ -72,14 +71,11 @@ namespace NorvoVik
         async void AddNew()
         {
             Permissions userPermissions = await TELDEVIAFunctions.GetPermissions();
-            ISQLite db = DependencyService.Get<ISQLite>();
-            db.GetConnection();
-            var settings = App.Database.GetSettings();
-            var changes = App.Database.GetChanges();
-            var list3 = settings.ToList();
-            if (list3.Count() > 0)
+            DependencyService.Get<ISQLite>().GetConnection();
+            var settingsList = App.Database.GetSettings().ToList();
+            if (settingsList.Count() > 0)
             {
-                if (list3[0].Server.ToLower() == "tmweb")
+                if (settingsList[0].Server.ToLower() == "tmweb")
                 {
                     if (userPermissions.Activities.ToUpper() != "ADD")
                     {
@@ -103,20 +99,20 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem goNext = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            ToolbarItem addNext = new ToolbarItem
+            ToolbarItem addButton = new ToolbarItem
             {
                 Icon = "add.png",
                 Name = "Add",
                 Command = new Command(AddNew)
             };            
-            ToolbarItems.Add(addNext);
-            ToolbarItems.Add(goNext);
+            ToolbarItems.Add(addButton);
+            ToolbarItems.Add(homeButton);
         }
 
         async void LoadPicker()

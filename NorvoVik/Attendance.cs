@@ -24,13 +24,13 @@ namespace NorvoVik
 
         async void LoadToolBar()
         {
-            ToolbarItem item1 = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            this.ToolbarItems.Add(item1);
+            this.ToolbarItems.Add(homeButton);
         }
 
         async void goHome()
@@ -52,7 +52,7 @@ namespace NorvoVik
                 WidthRequest = 70
             };
 
-            members = (App.Database.GetMembers()).ToList();
+            members = App.Database.GetMembers().ToList();
 
             LoadPicker();
 
@@ -294,9 +294,9 @@ namespace NorvoVik
             string PickerSelection = picker.Items[picker.SelectedIndex];
             bool isAdult = true;
 
-            object recnos = "";
-            object markers = "";
-            object updated = "";
+            string recnos = "";
+            string markers = "";
+            string updated = "";
 
 
             recnos = _activity.AdultRecnos;
@@ -312,10 +312,10 @@ namespace NorvoVik
             }
 
 
-            string[] Recno = recnos.ToString().Split('\t');
-            string[] marker = markers.ToString().Split('\t');
+            string[] Recno = recnos.Split('\t');
+            string[] marker = markers.Split('\t');
 
-            if (updated.ToString() == "")
+            if (updated == "")
             {
                 for (int i = 0; i < Recno.Length; i++) 
                 {
@@ -326,7 +326,7 @@ namespace NorvoVik
                 }
             }
     
-            string[] updater = updated.ToString().Split('\t');
+            string[] updater = updated.Split('\t');
 
             bool found = false;
             for (int i = 0; i < Recno.Length; i++)

@@ -42,10 +42,10 @@ namespace NorvoVik
 
         private async void LoadToolBar()
         {
-            var help = new ToolbarItem { Icon = "home.png", Name = "Home", Command = new Command(goHome) };
-            var info = new ToolbarItem { Icon = "delete.png", Name = "Delete", Command = new Command(deleteact) };
-            ToolbarItems.Add(info);
-            ToolbarItems.Add(help);
+            var homeButton = new ToolbarItem { Icon = "home.png", Name = "Home", Command = new Command(goHome) };
+            var deleteButton = new ToolbarItem { Icon = "delete.png", Name = "Delete", Command = new Command(deleteact) };
+            ToolbarItems.Add(deleteButton);
+            ToolbarItems.Add(homeButton);
         }
 
         private async void goHome()
@@ -417,7 +417,7 @@ namespace NorvoVik
             try
             {
                 // Get possible emails
-                List<Members> mems = App.Database.GetMembers().Where(m => m.Type == "parent").ToList();
+                List<Members> parents = App.Database.GetMembers().Where(m => m.Type == "parent").ToList();
                 List<Members> scouts = App.Database.GetMembers().Where(m => m.Type == "scout").ToList();
                 List<Members> adults = App.Database.GetMembers().Where(m => m.Type == "adult").ToList();
 
@@ -428,13 +428,13 @@ namespace NorvoVik
                 // For all scouts
                 if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Scouts")
                 {
-                    int id1 = 0;
+                    int id = 0;
                     foreach (Members m in scouts)
                     {
                         if (!string.IsNullOrEmpty(m.Email1))
                         {
                             MultiSelectData d = new MultiSelectData();
-                            d.Id = id1++;
+                            d.Id = id++;
                             d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;
@@ -448,13 +448,13 @@ namespace NorvoVik
                 else if (PickerMembers.Items[PickerMembers.SelectedIndex].Contains("Scouts - "))
                 {
                     string patrol = PickerMembers.Items[PickerMembers.SelectedIndex].Replace("Scouts - ", "");
-                    int id1 = 0;
+                    int id = 0;
                     foreach (Members m in scouts.Where(s => s.Filter == patrol).ToList())
                     {
                         if (!string.IsNullOrEmpty(m.Email1))
                         {
                             MultiSelectData d = new MultiSelectData();
-                            d.Id = id1++;
+                            d.Id = id++;
                             d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;
@@ -467,13 +467,13 @@ namespace NorvoVik
                 // For parents
                 else if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Parents")
                 {
-                    int id1 = 0;
-                    foreach (Members m in mems)
+                    int id = 0;
+                    foreach (Members m in parents)
                     {
                         if (!string.IsNullOrEmpty(m.Email1))
                         {
                             MultiSelectData Listitem = new MultiSelectData();
-                            Listitem.Id = id1++;
+                            Listitem.Id = id++;
                             Listitem.Recno = m.TELDEVIARecno;
                             Listitem.Other = m.Email1;
                             Listitem.Name = m.Name;
@@ -490,15 +490,15 @@ namespace NorvoVik
                 else if(PickerMembers.Items[PickerMembers.SelectedIndex].Contains("Parents - "))
                 {
                     string patrol = PickerMembers.Items[PickerMembers.SelectedIndex].Replace("Parents - ", "");
-                    int id1 = 0;
+                    int id = 0;
                     foreach (Members s in scouts.Where(s => s.Filter == patrol).ToList())
                     {
-                        foreach (Members p in mems.Where(p => s.ParentRecno.Contains(p.TELDEVIARecno)).ToList())
+                        foreach (Members p in parents.Where(p => s.ParentRecno.Contains(p.TELDEVIARecno)).ToList())
                         {
                             if (!string.IsNullOrEmpty(p.Email1))
                             {
                                 MultiSelectData Listitem = new MultiSelectData();
-                                Listitem.Id = id1++;
+                                Listitem.Id = id++;
                                 Listitem.Recno = p.TELDEVIARecno;
                                 Listitem.Other = p.Email1;
                                 Listitem.Name = p.Name;
@@ -516,13 +516,13 @@ namespace NorvoVik
                 // All adults
                 else if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Adults")
                 {
-                    int id1 = 0;
+                    int id = 0;
                     foreach (Members m in adults)
                     {
                         if (!string.IsNullOrEmpty(m.Email1))
                         {
                             MultiSelectData d = new MultiSelectData();
-                            d.Id = id1++;
+                            d.Id = id++;
                             d.Recno = m.TELDEVIARecno;
                             d.Other = m.Email1;
                             d.Name = m.Name;

@@ -44,22 +44,22 @@ namespace NorvoVik
         //Loads toolbar
         private async void LoadToolBar()
         {
-            ToolbarItem tbi = new ToolbarItem
+            ToolbarItem homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome),
             };
 
-            ToolbarItem tbi2 = new ToolbarItem
+            ToolbarItem deleteButton = new ToolbarItem
             {
                 Icon = "delete.png",
                 Name = "Delete",
                 Command = new Command(deleteact),
             };
 
-            ToolbarItems.Add(tbi2);
-            ToolbarItems.Add(tbi);
+            ToolbarItems.Add(deleteButton);
+            ToolbarItems.Add(homeButton);
         }
 
         //Home button
@@ -167,22 +167,22 @@ namespace NorvoVik
                 return;
             }
             var s = ";";
-            var mobct = "";
+            var numbers = "";
             for (int i = 0; i != selectedMembers.Count; i++)
             {
                 if (i == 0)
                 {
-                    mobct = selectedMembers[i].Other;
+                    numbers = selectedMembers[i].Other;
                 }
                 else
                 {
-                    mobct = mobct + s + selectedMembers[i].Other;
+                    numbers = numbers + s + selectedMembers[i].Other;
                 }
             }
 
             try
             {
-                TELDEVIAFunctions.Text(mobct);
+                TELDEVIAFunctions.Text(numbers);
             }
             catch (Exception e1)
             {
@@ -245,10 +245,10 @@ namespace NorvoVik
         {
             try
             {
-                var MemberList = App.Database.GetMembers().Where(m => m.Type == "parent").ToList();
-                var MemberList2 = App.Database.GetMembers().Where(m => m.Type == "scout").ToList();
+                var parents = App.Database.GetMembers().Where(m => m.Type == "parent").ToList();
+                var scouts = App.Database.GetMembers().Where(m => m.Type == "scout").ToList();
 
-                var MemberList3 = App.Database.GetMembers().Where(m => m.Type == "adult").ToList();
+                var adults = App.Database.GetMembers().Where(m => m.Type == "adult").ToList();
 
                 ObservableCollection<MultiSelectData> listitems = new ObservableCollection<MultiSelectData>();
 
@@ -258,7 +258,7 @@ namespace NorvoVik
                 if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Scouts")
                 {
                     var i = 0;
-                    foreach (var s in MemberList2)
+                    foreach (var s in scouts)
                     {
                         if (string.IsNullOrEmpty(s.CellPhone))
                         {
@@ -278,7 +278,7 @@ namespace NorvoVik
                     var i = 0;
                     var patrol = PickerMembers.Items[PickerMembers.SelectedIndex].Replace("Scouts - ", "");
 
-                    var SearchedMembers = MemberList2.Where(s => s.Filter == patrol).ToList();
+                    var SearchedMembers = scouts.Where(s => s.Filter == patrol).ToList();
 
                     foreach (var s in SearchedMembers)
                     {
@@ -301,7 +301,7 @@ namespace NorvoVik
                 else if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Parents")
                 {
                     var i = 0;
-                    foreach (var s in MemberList)
+                    foreach (var s in parents)
                     {
                         if (string.IsNullOrEmpty(s.CellPhone))
                         {
@@ -325,11 +325,11 @@ namespace NorvoVik
                     
                     var i = 0;
                     var patrol = PickerMembers.Items[PickerMembers.SelectedIndex].Replace("Parents - ", "");
-                    var SearchedMembers = MemberList2.Where(s => s.Filter == patrol).ToList();
+                    var SearchedMembers = scouts.Where(s => s.Filter == patrol).ToList();
 
                     foreach (var s in SearchedMembers)
                     {
-                        var familyMembers = MemberList.Where(p => s.ParentRecno.Contains(p.TELDEVIARecno));
+                        var familyMembers = parents.Where(p => s.ParentRecno.Contains(p.TELDEVIARecno));
                         i = 0;
                         foreach (var p in familyMembers)
                         {
@@ -353,7 +353,7 @@ namespace NorvoVik
                 else if (PickerMembers.Items[PickerMembers.SelectedIndex] == "All Adults")
                 {
                     var i = 0;
-                    foreach (var s in MemberList3)
+                    foreach (var s in adults)
                     {
                         if (string.IsNullOrEmpty(s.CellPhone))
                         {

@@ -23,15 +23,15 @@ namespace NorvoVik.ViewCells
             };
 
             var marker = new TMLabel(true);
-            var lbl1 = new TMLabel(true);
+            var name = new TMLabel(true);
 
             marker.SetBinding(Label.TextProperty, "Marker");
             marker.HorizontalOptions = LayoutOptions.Center;
-            lbl1.SetBinding(Label.TextProperty, "name");
+            name.SetBinding(Label.TextProperty, "name");
 
 
             grid.Children.Add(marker, 0, 0);
-            grid.Children.Add(lbl1, 1, 0);
+            grid.Children.Add(name, 1, 0);
 
             View = grid;
 

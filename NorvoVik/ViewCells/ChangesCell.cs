@@ -20,17 +20,17 @@ namespace NorvoVik.ViewCells
                         }
             };
 
-            var lbl1 = new TMLabel(true);
-            var lbl2 = new TMLabel(true);
+            var name = new TMLabel(true);
+            var date = new TMLabel(true);
 
-            lbl1.SetBinding(Label.TextProperty, "name");
-            lbl1.SetBinding(Label.FontAttributesProperty, "font");
-            lbl2.SetBinding(Label.TextProperty, "date");
-            lbl2.SetBinding(Label.TextColorProperty, "color");
+            name.SetBinding(Label.TextProperty, "name");
+            name.SetBinding(Label.FontAttributesProperty, "font");
+            date.SetBinding(Label.TextProperty, "date");
+            date.SetBinding(Label.TextColorProperty, "color");
 
 
-            grid.Children.Add(lbl1, 0, 0);
-            grid.Children.Add(lbl2, 1, 0);
+            grid.Children.Add(name, 0, 0);
+            grid.Children.Add(date, 1, 0);
 
             View = grid;
 

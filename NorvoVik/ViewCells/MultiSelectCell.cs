@@ -11,12 +11,12 @@ namespace NorvoVik.ViewCells
     {
         public MultiSelectCell()
         {
-            TMLabel lbl1 = new TMLabel(true);
-            lbl1.SetBinding(Label.TextProperty, "Name");
-            lbl1.SetBinding(Label.TextColorProperty, "Color");
-            lbl1.HeightRequest = 30;
+            TMLabel name = new TMLabel(true);
+            name.SetBinding(Label.TextProperty, "Name");
+            name.SetBinding(Label.TextColorProperty, "Color");
+            name.HeightRequest = 30;
 
-            View = lbl1;
+            View = name;
 
         }
 

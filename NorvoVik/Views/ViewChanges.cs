@@ -16,13 +16,13 @@ namespace NorvoVik.Views
 
         private async void LoadToolBar()
         {
-            var goback = new ToolbarItem
+            var homeButton = new ToolbarItem
             {
                 Icon = "home.png",
                 Name = "Home",
                 Command = new Command(goHome)
             };
-            ToolbarItems.Add(goback);
+            ToolbarItems.Add(homeButton);
         }
 
         private async void goHome()
@@ -40,8 +40,8 @@ namespace NorvoVik.Views
         {
             try
             {
-                TMHeader lbl1 = new TMHeader(true);
-                lbl1.Text = "Changes";
+                TMHeader header = new TMHeader(true);
+                header.Text = "Changes";
 
                 TMLabel colorred = new TMLabel(true);
                 colorred.TextColor = Changes.ColorUploaded;
@@ -77,36 +77,36 @@ namespace NorvoVik.Views
 
                 for (int ctr = 0; ctr < scoutnames.Count;ctr++)
                 {
-                    ChangesCellData tdata = new ChangesCellData();
-                    tdata.name = "---" + scoutnames[ctr];
-                    tdata.id = -1;
-                    tdata.SortString = ctr.ToString("00000") + "0" + tdata.name;
-                    names.Add(tdata);
+                    ChangesCellData scoutRow = new ChangesCellData();
+                    scoutRow.name = "---" + scoutnames[ctr];
+                    scoutRow.id = -1;
+                    scoutRow.SortString = ctr.ToString("00000") + "0" + scoutRow.name;
+                    names.Add(scoutRow);
                     for (int ctr2=0; ctr2 < changelist.Count; ctr2++)
                     {
                         if (scoutnames[ctr] == changelist[ctr2].ScoutName)
                         {
-                            ChangesCellData tadata = new ChangesCellData();
-                            tadata.id = changelist[ctr2].ID;
-                            tadata.name = changelist[ctr2].Description;
+                            ChangesCellData changeRow = new ChangesCellData();
+                            changeRow.id = changelist[ctr2].ID;
+                            changeRow.name = changelist[ctr2].Description;
                             
-                            tadata.date = changelist[ctr2].Value;
-                            if (tadata.date.ToUpper() == "TRUE")
+                            changeRow.date = changelist[ctr2].Value;
+                            if (changeRow.date.ToUpper() == "TRUE")
                             {
-                                tadata.date = "Complete";
+                                changeRow.date = "Complete";
                             }
                             if (changelist[ctr2].Uploaded == true)
                             {
-                                tadata.SortString = ctr.ToString("00000") + tadata.name + "1" + tadata.date;
-                                tadata.color = Changes.ColorUploaded;
+                                changeRow.SortString = ctr.ToString("00000") + changeRow.name + "1" + changeRow.date;
+                                changeRow.color = Changes.ColorUploaded;
                             }
                             else
                             {
-                                tadata.SortString = ctr.ToString("00000") + tadata.name + "0" + tadata.date;
-                                tadata.color = Changes.ColorNotUploaded;
+                                changeRow.SortString = ctr.ToString("00000") + changeRow.name + "0" + changeRow.date;
+                                changeRow.color = Changes.ColorNotUploaded;
                             }
                             
-                            names.Add(tadata);
+                            names.Add(changeRow);
                         }
                     }
 
@@ -130,7 +130,7 @@ namespace NorvoVik.Views
                 btnclearall.Text = "Clear All Changes";
                 btnclearall.Clicked += new EventHandler(clearall_Clicked);
                 TMStackLayout sl = new TMStackLayout(true,true);
-                sl.Children.Add(lbl1);
+                sl.Children.Add(header);
                 sl.Children.Add(colorgreen);
                 sl.Children.Add(colorred);
                 sl.Children.Add(lv);
