@@ -4,7 +4,7 @@ using Xunit;
 
 namespace PMMobile.Tests
 {
-    // The rules and error paths the jobs rest on, run on the device as the jobs run.
+    // The rules and error paths the app rests on, run on the device as a user runs them.
     public class SyncRuleTests
     {
         [Fact]
@@ -16,7 +16,7 @@ namespace PMMobile.Tests
                 var output = phone.Run("tap ScoutManagement300w.png", "tap Baker, Ben", "tap Advancement.png", "tap RankAdv.png", "tap BobcatBoard.png",
                     "tap Learn the Scout Law", "date 1 11/05/2026", "tap OK", "tap Home", "tap Sync", "tap SyncBoard.png", "answer OK", "tap ChangesBoard.png");
                 Assert.Contains("row: Learn the Scout Law | 11/05/26 (#FF0000)", Phone.After(output, "tap ChangesBoard.png"));
-                Assert.Equal("09/01/26\t\t", (string)ScoutJobTests.Scout(phone, "12")["Bobcat"]);
+                Assert.Equal("09/01/26\t\t", (string)ScoutTests.Scout(phone, "12")["Bobcat"]);
                 Assert.Equal("11/05/26", (string)phone.Server.Data["customers"]["001234"]["pending"].AsArray().Single()["Value"]);
             }
         }

@@ -5,10 +5,9 @@ using Xunit;
 
 namespace PMMobile.Tests
 {
-    // One short test a job of shared/JOBS.md, each run from MainActivity on the device against PackMaster Web.
-    public class SettingsJobTests
+    // What a user does with the app, each run from MainActivity on the device against PackMaster Web.
+    public class SettingsTests
     {
-        // Job 1: Start
         [Fact]
         public void StartShowsTheMainPageAndAsksForThePinUntilItIsRight()
         {
@@ -23,7 +22,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 2: Account settings, PackMaster Web 2.0
         [Fact]
         public void AccountSettingsLookUpTheUnitAndSaveIt()
         {
@@ -45,7 +43,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 3: Settings choice and older servers
         [Fact]
         public void OlderServerSettingsSyncAndSwitchingWithChangesIsRefused()
         {
@@ -60,7 +57,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 4: Startup PIN
         [Fact]
         public void APinMustBeNumeric()
         {
@@ -75,7 +71,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 6: View Changes
         [Fact]
         public void ViewChangesGroupsByScoutAndClears()
         {
@@ -99,9 +94,8 @@ namespace PMMobile.Tests
         }
     }
 
-    public class ScoutJobTests
+    public class ScoutTests
     {
-        // Job 5: Sync
         [Fact]
         public void SyncUploadsAChangeTheServerAppliesAndDropsIt()
         {
@@ -116,7 +110,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 7: Scouts
         [Fact]
         public void ScoutPersonalCallsTextsAndMailsAndMedicalShows()
         {
@@ -132,7 +125,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 8: Rank advancement
         [Fact]
         public void RankRequirementsAreDatedAndRanksFollowEachOther()
         {
@@ -148,7 +140,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 9: Adventures
         [Fact]
         public void DatingTheLastCoreAdventureDatesTheRank()
         {
@@ -166,7 +157,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 10: Nova awards
         [Fact]
         public void ANovaRequirementIsDated()
         {
@@ -182,7 +172,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 11: Special awards
         [Fact]
         public void SpecialAwardsAreAddedWithADateOrWithout()
         {
@@ -201,9 +190,8 @@ namespace PMMobile.Tests
             phone.Server.Data["customers"]["001234"]["AdvList"].AsArray().Single(a => (string)a["TELDEVIARecno"] == recno);
     }
 
-    public class PackJobTests
+    public class PackTests
     {
-        // Job 12: Adults
         [Fact]
         public void AdultsShowButAProtectedAdultsMedicalIsRefused()
         {
@@ -220,7 +208,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 13: Activities
         [Fact]
         public void ActivitiesAreFilteredEditedAttendedAddedAndSynced()
         {
@@ -241,7 +228,6 @@ namespace PMMobile.Tests
             }
         }
 
-        // Job 14: Text Msg and Email
         [Fact]
         public void TextAndEmailComposeForTheChosenRecipients()
         {
