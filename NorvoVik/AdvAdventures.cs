@@ -168,6 +168,7 @@ namespace NorvoVik
             catch (Exception e)
             {
                 var error = e.InnerException;
+                await DisplayAlert("Error", e.Message, "OK");
             }
 
 

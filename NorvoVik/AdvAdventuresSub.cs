@@ -740,7 +740,7 @@ namespace NorvoVik
                 }
                 else
                 {
-                    Changes AOLaChange = new Changes() { Description = "Arrow - " + dateLabels[1], TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = "Arrow", ItemNumber = "2", Value = "", ScoutName = _pageData.pageScout.Name };
+                    Changes AOLaChange = new Changes() { Description = "Arrow - " + dateLabels[2], TELDEVIARecno = _pageData.pageAdv.TELDEVIARecno, Item = "Arrow", ItemNumber = "2", Value = "", ScoutName = _pageData.pageScout.Name };
                     Changes change = TELDEVIAFunctions.CheckChanges(AOLaChange);
                     if (change != null)
                         App.Database.DeleteChange(change.ID);

@@ -140,6 +140,7 @@ namespace NorvoVik
             }
             catch (Exception e)
             {
+                await DisplayAlert("Error", e.Message, "OK");
                 e = e.InnerException;
             }
 

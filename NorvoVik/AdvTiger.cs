@@ -151,6 +151,7 @@ namespace NorvoVik {
 
 			} catch (Exception e) {
 				var message = e.InnerException;
+				await DisplayAlert ("Error", e.Message, "OK");
 			}
 		} 
 

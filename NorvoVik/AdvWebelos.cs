@@ -160,6 +160,7 @@ namespace NorvoVik
             catch (Exception ex)
             {
                 var innerex = ex.InnerException;
+                await DisplayAlert("Error", ex.Message, "OK");
             }
         }
         async void CoreAdventures_Clicked(object sender, EventArgs e)

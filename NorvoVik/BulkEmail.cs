@@ -289,6 +289,7 @@ namespace NorvoVik
                 catch (Exception ex)
                 {
                     string strmessage = ex.InnerException + "";
+                    await DisplayAlert("Error", ex.Message, "OK");
                 }
             }
         }
@@ -554,6 +555,7 @@ namespace NorvoVik
             catch (Exception ex)
             {
                 string something = ex.Message;
+                DisplayAlert("Error", something, "OK");
             }
         }
 

@@ -154,6 +154,7 @@ namespace NorvoVik
                 catch (Exception ex)
                 {
                     var f = ex.InnerException;
+                    await DisplayAlert("Error", ex.Message, "OK");
                 }
             }
         }
@@ -390,6 +391,7 @@ namespace NorvoVik
             catch (Exception e)
             {
                 var m = e.Message;
+                DisplayAlert("Error", m, "OK");
             }
         }
     }

@@ -158,6 +158,7 @@ namespace NorvoVik
       }
       catch (Exception e)
       {
+        await DisplayAlert("Download error", e.Message, "OK");
         return false;
       }
     }

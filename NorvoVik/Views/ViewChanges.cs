@@ -142,6 +142,7 @@ namespace NorvoVik.Views
             catch (Exception e)
             {
                 String testwhat = e.Message;
+                DisplayAlert("Error", testwhat, "OK");
             }
 
         }
